@@ -1,0 +1,9 @@
+namespace DraroNix
+{
+    public class LWUIEvent
+    {
+        public LWUIEvent()
+        {
+        }
+    }
+}

@@ -1,0 +1,208 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
+using DraroNix;
+
+namespace DraroNixSandbox
+{
+    class HCO_MainGame : LWGameScene
+    {
+        private LWGameObject m_gameobjHelicopter;
+
+        public HCO_MainGame(Game gameParentIn) : base(gameParentIn)
+        {
+            m_mapTilemaps[LWDefs.TILEMAP_LAYER_FAR_BG].Init(55, 30, 24, 24);
+            m_mapTilemaps[LWDefs.TILEMAP_LAYER_FAR_BG].DefaultTilesheet = ("HCO_MainTiles_01");
+            m_mapTilemaps[LWDefs.TILEMAP_LAYER_NEAR_BG].Init(1000, 50, 48, 48);
+            m_mapTilemaps[LWDefs.TILEMAP_LAYER_NEAR_BG].DefaultTilesheet = ("HCO_MainTiles_01");
+            m_mapTilemaps[LWDefs.TILEMAP_LAYER_MAIN].Init(1000, 50, 48, 48);
+            m_mapTilemaps[LWDefs.TILEMAP_LAYER_MAIN].DefaultTilesheet = ("HCO_MainTiles_01");
+            m_mapTilemaps[LWDefs.TILEMAP_LAYER_FG].Init(1000, 50, 48, 48);
+            m_mapTilemaps[LWDefs.TILEMAP_LAYER_FG].DefaultTilesheet = ("HCO_MainTiles_01");
+
+            m_gameobjHelicopter = null;
+
+            m_cam2dMain.SetCameraBoundsFromTilemap(this.GetTilemap_Main());
+
+        }
+
+        public override void Initialize()
+        {
+            base.Initialize();
+
+            m_gameobjEditorNub.SetTilemapParent(m_mapTilemaps[LWDefs.TILEMAP_LAYER_MAIN]);
+
+            m_gameobjHelicopter = new LWSidescrollerObject(this, "HeliMain", LWObjectTemplateLibrary.FindTemplate("Heligame_Obj_Helicopter_Taxi1"));
+            m_gameobjHelicopter.SetScale(3);
+            m_gameobjHelicopter.SetBoundingBoxUsingOffsets(5, 5, 5, 5);
+            m_gameobjHelicopter.SetPosition(24000, 640);
+            m_gameobjHelicopter.FrictionY = 0.3f;
+            m_gameobjHelicopter.FrictionX = 0.3f;
+            m_gameobjHelicopter.m_bWhenHitBoundsShouldRebound = false;
+
+            m_gameobjHelicopter.SetTilemapParent(this.GetTilemap_Main());
+            m_gameobjHelicopter.SetHitCheckTilemapParent(true);
+            m_gameobjHelicopter.SetMovementBoundsFromTilemapParent();
+            m_gameobjHelicopter.ShouldHitCheckPickupLayer = true;
+
+            m_gameobjHelicopter.DirectionCalculator = new LWDirectionCalculator();
+            m_gameobjHelicopter.DirectionCalculator.AutoRotationTimerGoal = 50;
+            m_gameobjHelicopter.DirectionCalculator.DirectionCalcType = LWDirectionCalculator.DirectionCalcTypeEnum.StandardEightDirAutoRotate;
+
+            AddObjectToGroup(m_gameobjHelicopter, LWDefs.GAMEOBJ_LAYER_PLAYER);
+
+            m_cam2dMain.SetTargetGameObj(m_gameobjHelicopter);
+
+            LWGameObject gameobjNew;
+            if (LWRandomizer.GetRandomNumber(30, 1) == 1)
+            {
+                gameobjNew = CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("Heligame_Obj_Man_Buisiness_01"), true);
+            }
+            else if (LWRandomizer.GetRandomNumber(4, 1) != 1)
+            {
+                gameobjNew = CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("Heligame_Obj_Man_01"), true);
+            }
+            else
+            {
+                gameobjNew = CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("Heligame_Obj_Man_02"), true);
+            }
+            if (gameobjNew != null)
+            {
+                gameobjNew.SetPosition(100, 0);
+                gameobjNew.SetScale(3);
+                gameobjNew.SetTilemapParent(this.GetTilemap_Main());
+                gameobjNew.SetHitCheckTilemapParent(true);
+            }
+
+
+        }
+
+        public override void Update(GameTime gameTimeIn, ContentManager contentIn)
+        {
+            base.Update(gameTimeIn, contentIn);
+
+
+            GamePadState gamepadstateCurUpdate = GamePad.GetState(PlayerIndex.One);
+
+            if (!gamepadstateCurUpdate.IsConnected)
+            {
+                KeyboardState kyboardstateCurUpdate_Left = Keyboard.GetState();
+                if (kyboardstateCurUpdate_Left.IsKeyDown(Keys.Left) == true)
+                {
+                    m_gameobjHelicopter.AdjustXVelocity(-0.5f);
+                }
+                KeyboardState kyboardstateCurUpdate_Right = Keyboard.GetState();
+                if (kyboardstateCurUpdate_Right.IsKeyDown(Keys.Right) == true)
+                {
+                    m_gameobjHelicopter.AdjustXVelocity(0.5f);
+                }
+                KeyboardState kyboardstateCurUpdate_Left2 = Keyboard.GetState();
+                if (kyboardstateCurUpdate_Left2.IsKeyDown(Keys.Up) == true)
+                {
+                    m_gameobjHelicopter.AdjustYVelocity(-0.5f);
+                }
+                KeyboardState kyboardstateCurUpdate_Right3 = Keyboard.GetState();
+                if (kyboardstateCurUpdate_Right3.IsKeyDown(Keys.Down) == true)
+                {
+                    m_gameobjHelicopter.AdjustYVelocity(0.5f);
+                }
+
+
+                if (!m_bScenePaused)
+                {
+                    
+                    KeyboardState kyboardstateCurUpdate = Keyboard.GetState();
+                    if (kyboardstateCurUpdate.IsKeyDown(Keys.Space))
+                    {
+                            for (int iLoop = 0; iLoop < 2; iLoop++)
+                            {
+                                LWGameObject gameobjNew;
+                                if (LWRandomizer.GetRandomNumber(30, 1) == 1)
+                                {
+                                    gameobjNew = CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("Heligame_Obj_Man_Buisiness_01"), true);
+                                }
+                                else if (LWRandomizer.GetRandomNumber(4, 1) != 1)
+                                {
+                                    gameobjNew = CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("Heligame_Obj_Man_01"), true);
+                                }
+                                else
+                                {
+                                    gameobjNew = CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("Heligame_Obj_Man_02"), true);
+                                }
+                                if (gameobjNew != null)
+                                {
+                                    gameobjNew.SetDestructionBounds(0,0,this.GetTilemap_Main().CalcTotalPixelWidth(),
+                                        this.GetTilemap_Main().CalcTotalPixelHeight());
+                                    gameobjNew.SetPosition(m_gameobjHelicopter.GetXPos(), m_gameobjHelicopter.GetYPos()+50);
+                                    gameobjNew.SetScale(3);
+                                
+                                    gameobjNew.SetTilemapParent(this.GetTilemap_Main());
+                                    gameobjNew.SetHitCheckTilemapParent(true);
+                                    gameobjNew.ShouldHitCheckEnemyLayer = true;
+                                    gameobjNew.AdjustXVelocity(m_gameobjHelicopter.GetXVelocity() / 3);
+                                    gameobjNew.FrictionX = 0.1f;
+                                }
+                            }
+                    }
+                }
+            }
+
+            {
+                GamePadState stateGamepadLeft2 = GamePad.GetState(PlayerIndex.One);
+                {
+                    GamePadThumbSticks axisGameThumbsticks = stateGamepadLeft2.ThumbSticks;
+
+                    float fAdjust = axisGameThumbsticks.Left.X;
+                    m_gameobjHelicopter.AdjustXVelocity(fAdjust);
+
+                    fAdjust = GamePad.GetState(PlayerIndex.One).ThumbSticks.Left.Y;
+                    m_gameobjHelicopter.AdjustYVelocity(-1 * fAdjust);
+
+
+                    if (LWInputHandler.IsButtonDown(PlayerIndex.One, Buttons.DPadLeft))
+                    {
+                        m_gameobjHelicopter.AdjustXVelocity(-0.5f);
+                    }
+                    if (LWInputHandler.IsButtonDown(PlayerIndex.One, Buttons.DPadRight))
+                    {
+                        m_gameobjHelicopter.AdjustXVelocity(0.5f);
+                    }
+
+                    if (LWInputHandler.IsButtonDown(PlayerIndex.One, Buttons.DPadUp))
+                    {
+                        m_gameobjHelicopter.AdjustYVelocity(-0.5f);
+                    }
+                    if (LWInputHandler.IsButtonDown(PlayerIndex.One, Buttons.DPadDown))
+                    {
+                        m_gameobjHelicopter.AdjustYVelocity(0.5f);
+                    }
+
+                    if (m_gameobjHelicopter.GetXVelocity() != 0 || m_gameobjHelicopter.GetYVelocity() != 0)
+                    {
+                        LWSpawnDef spawndef = new LWSpawnDef("HCO_ParticleDef_ExaustTrail1");
+                        spawndef.LifetimeMax = 60;
+                        spawndef.LifetimeMin = 30;
+                        spawndef.Likelihood = 60;
+                        spawndef.MaxSpawn = 2;
+                        spawndef.MinSpawn = 1;
+                        
+                        AddParticleToFromTemplate(LWDefs.TILEMAP_LAYER_MAIN, spawndef,
+                                (int)m_gameobjHelicopter.GetXPos(), (int)m_gameobjHelicopter.GetYPos()-20);
+
+                        
+                    }
+
+                }
+
+
+
+            }
+        }
+
+
+    }
+}
