@@ -154,31 +154,31 @@ namespace DraroNixSandbox
 
             if ((LWInputHandler.WasButtonPressed(PlayerIndex.One, Buttons.A) ||
                 LWInputHandler.WasButtonPressed(PlayerIndex.One, Buttons.Start)) &&
-                LWGameplaySession.IsInputTypeOpen(LWDefs.INPUT_TYPE.P1_KEYBOARD))
+                LWGameplaySession.IsInputTypeOpen(LWDefs.INPUT_TYPE.CONTROLLER_1))
             {
                 LWPlayer p = LWGameplaySession.GetPlayer(0);
-                p.InputType = LWDefs.INPUT_TYPE.P1_KEYBOARD;
+                p.InputType = LWDefs.INPUT_TYPE.CONTROLLER_1;
             }
             else if ((LWInputHandler.WasButtonPressed(PlayerIndex.Two, Buttons.A) ||
                 LWInputHandler.WasButtonPressed(PlayerIndex.Two, Buttons.Start)) &&
-                LWGameplaySession.IsInputTypeOpen(LWDefs.INPUT_TYPE.P2_KEYBOARD))
+                LWGameplaySession.IsInputTypeOpen(LWDefs.INPUT_TYPE.CONTROLLER_2))
             {
                 LWPlayer p = LWGameplaySession.GetPlayer(1);
-                p.InputType = LWDefs.INPUT_TYPE.P2_KEYBOARD;
+                p.InputType = LWDefs.INPUT_TYPE.CONTROLLER_2;
             }
             else if ((LWInputHandler.WasButtonPressed(PlayerIndex.Three, Buttons.A) ||
                 LWInputHandler.WasButtonPressed(PlayerIndex.Three, Buttons.Start)) &&
-                LWGameplaySession.IsInputTypeOpen(LWDefs.INPUT_TYPE.P3_KEYBOARD))
+                LWGameplaySession.IsInputTypeOpen(LWDefs.INPUT_TYPE.CONTROLLER_3))
             {
                 LWPlayer p = LWGameplaySession.GetPlayer(2);
-                p.InputType = LWDefs.INPUT_TYPE.P3_KEYBOARD;
+                p.InputType = LWDefs.INPUT_TYPE.CONTROLLER_3;
             }
             else if ((LWInputHandler.WasButtonPressed(PlayerIndex.Four, Buttons.A) ||
                 LWInputHandler.WasButtonPressed(PlayerIndex.Four, Buttons.Start)) &&
-                LWGameplaySession.IsInputTypeOpen(LWDefs.INPUT_TYPE.P4_KEYBOARD))
+                LWGameplaySession.IsInputTypeOpen(LWDefs.INPUT_TYPE.CONTROLLER_4))
             {
                 LWPlayer p = LWGameplaySession.GetPlayer(3);
-                p.InputType = LWDefs.INPUT_TYPE.P4_KEYBOARD;
+                p.InputType = LWDefs.INPUT_TYPE.CONTROLLER_4;
             }
 
             if (LWGameplaySession.AreAllPlayersReadyToPlay())

@@ -32,37 +32,37 @@ namespace DraroNixSandbox
 
             m_auiobjNewspaperPages = new List<LWUIObject>();
             LWUIObject newspaper;
-            newspaper = NewUIObject("Newspaper_P1", NEWSPAPER_STARTING_X, NEWSPAPER_STARTING_Y);
+            newspaper = NewUIObject("Newspaper_P1", NEWSPAPER_STARTING_X, NEWSPAPER_STARTING_Y, "");
             newspaper.LoadContent(LWFileManager.ContentManager, "ES7_Intro_1");
             newspaper.SetScale(3);
             newspaper.AccelerationTowardsTarget = 10;
             m_auiobjNewspaperPages.Add(newspaper);
 
-            newspaper = NewUIObject("Newspaper_P2", NEWSPAPER_STARTING_X, NEWSPAPER_STARTING_Y);
+            newspaper = NewUIObject("Newspaper_P2", NEWSPAPER_STARTING_X, NEWSPAPER_STARTING_Y, "");
             newspaper.LoadContent(LWFileManager.ContentManager, "ES7_Intro_2");
             newspaper.SetScale(3);
             newspaper.AccelerationTowardsTarget = 10;
             m_auiobjNewspaperPages.Add(newspaper);
 
-            newspaper = NewUIObject("Newspaper_P3", NEWSPAPER_STARTING_X, NEWSPAPER_STARTING_Y);
+            newspaper = NewUIObject("Newspaper_P3", NEWSPAPER_STARTING_X, NEWSPAPER_STARTING_Y, "");
             newspaper.LoadContent(LWFileManager.ContentManager, "ES7_Intro_3");
             newspaper.SetScale(3);
             newspaper.AccelerationTowardsTarget = 10;
             m_auiobjNewspaperPages.Add(newspaper);
 
-            newspaper = NewUIObject("Newspaper_P4", NEWSPAPER_STARTING_X, NEWSPAPER_STARTING_Y);
+            newspaper = NewUIObject("Newspaper_P4", NEWSPAPER_STARTING_X, NEWSPAPER_STARTING_Y, "");
             newspaper.LoadContent(LWFileManager.ContentManager, "ES7_Intro_4");
             newspaper.SetScale(3);
             newspaper.AccelerationTowardsTarget = 10;
             m_auiobjNewspaperPages.Add(newspaper);
 
-            newspaper = NewUIObject("Newspaper_P5", NEWSPAPER_STARTING_X, NEWSPAPER_STARTING_Y);
+            newspaper = NewUIObject("Newspaper_P5", NEWSPAPER_STARTING_X, NEWSPAPER_STARTING_Y, "");
             newspaper.LoadContent(LWFileManager.ContentManager, "ES7_Intro_5");
             newspaper.SetScale(3);
             newspaper.AccelerationTowardsTarget = 10;
             m_auiobjNewspaperPages.Add(newspaper);
 
-            newspaper = NewUIObject("Newspaper_P6", NEWSPAPER_STARTING_X, NEWSPAPER_STARTING_Y);
+            newspaper = NewUIObject("Newspaper_P6", NEWSPAPER_STARTING_X, NEWSPAPER_STARTING_Y, "");
             newspaper.LoadContent(LWFileManager.ContentManager, "ES7_Intro_6");
             newspaper.SetScale(3);
             newspaper.AccelerationTowardsTarget = 10;

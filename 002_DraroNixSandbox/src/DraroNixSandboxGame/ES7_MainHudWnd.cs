@@ -298,7 +298,7 @@ namespace DraroNixSandbox
                 }
             }
             if (LWUIManager.MainGameScene.GameplayStatus ==
-                    LWDefs.GAMEPLAY_STATUS.GAME_OVER)
+                    LWDefs.GAMEPLAY_STATUS.DEFEAT)
             {
                 m_uiobjTimer.Text = "0";
             }

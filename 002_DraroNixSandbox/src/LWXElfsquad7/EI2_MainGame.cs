@@ -56,17 +56,17 @@ namespace DraroNixSandbox
 
         public EI2_MainGame(Game gameParentIn) : base(gameParentIn)
         {
-            m_mapTilemaps[(int)DraroNix.LWDefs.TILEMAP_LAYER_FAR_BG].Init(55, 32, 24, 24);
-            m_mapTilemaps[(int)DraroNix.LWDefs.TILEMAP_LAYER_FAR_BG].DefaultTilesheet = "ES7_MainTiles_01";
+            m_mapTilemaps[DraroNix.LWDefs.TILEMAP_LAYER_FAR_BG].Init(55, 32, 24, 24);
+            m_mapTilemaps[DraroNix.LWDefs.TILEMAP_LAYER_FAR_BG].DefaultTilesheet = "ES7_MainTiles_01";
 
-            m_mapTilemaps[(int)DraroNix.LWDefs.TILEMAP_LAYER_NEAR_BG].Init(50, 20, 48, 48);
-            m_mapTilemaps[(int)DraroNix.LWDefs.TILEMAP_LAYER_NEAR_BG].DefaultTilesheet = "ES7_MainTiles_01";
+            m_mapTilemaps[DraroNix.LWDefs.TILEMAP_LAYER_NEAR_BG].Init(50, 20, 48, 48);
+            m_mapTilemaps[DraroNix.LWDefs.TILEMAP_LAYER_NEAR_BG].DefaultTilesheet = "ES7_MainTiles_01";
 
-            m_mapTilemaps[(int)DraroNix.LWDefs.TILEMAP_LAYER_MAIN].Init(50, 20, 48, 48);
-            m_mapTilemaps[(int)DraroNix.LWDefs.TILEMAP_LAYER_MAIN].DefaultTilesheet = "ES7_MainTiles_01";
+            m_mapTilemaps[DraroNix.LWDefs.TILEMAP_LAYER_MAIN].Init(50, 20, 48, 48);
+            m_mapTilemaps[DraroNix.LWDefs.TILEMAP_LAYER_MAIN].DefaultTilesheet = "ES7_MainTiles_01";
 
-            m_mapTilemaps[(int)DraroNix.LWDefs.TILEMAP_LAYER_FG].Init(50, 20, 48, 48);
-            m_mapTilemaps[(int)DraroNix.LWDefs.TILEMAP_LAYER_FG].DefaultTilesheet = "ES7_MainTiles_01";
+            m_mapTilemaps[DraroNix.LWDefs.TILEMAP_LAYER_FG].Init(50, 20, 48, 48);
+            m_mapTilemaps[DraroNix.LWDefs.TILEMAP_LAYER_FG].DefaultTilesheet = "ES7_MainTiles_01";
 
             m_aHeroGameObjs = new LWGameObject[4];
 
@@ -105,7 +105,7 @@ namespace DraroNixSandbox
 
             m_intGameTimer = 9000;
 
-            m_gameobjEditorNub.SetTilemapParent(m_mapTilemaps[(int)LWDefs.TILEMAP_LAYER_MAIN]);
+            m_gameobjEditorNub.SetTilemapParent(m_mapTilemaps[LWDefs.TILEMAP_LAYER_MAIN]);
 
             m_aHeroGameObjs[0] = new LWSidescrollerObject(this, "Hero1", LWObjectTemplateLibrary.FindTemplate("EI2_Elfington"));
             m_aHeroGameObjs[0].PlayerOwnership = 0;
@@ -206,7 +206,7 @@ namespace DraroNixSandbox
         {
             base.SetGameplayStatus(gameplayStatusIn);
 
-            if (m_gameplayStatus == LWDefs.GAMEPLAY_STATUS.FAILURE)
+            if (m_gameplayStatus == LWDefs.GAMEPLAY_STATUS.DEFEAT)
             {
                 m_intTimeUpTextCountdown = 400;
 
@@ -321,7 +321,7 @@ namespace DraroNixSandbox
             {
                 LWDefs.INPUT_TYPE inputType = LWGameplaySession.GetPlayerInputType(i);
 
-                if (inputType != LWDefs.INPUT_TYPE.NONE_NPC)
+                if (inputType != LWDefs.INPUT_TYPE.INVALID)
                 {
                     switch (LWGameplaySession.GetPlayerInputType(i))
                     {
@@ -369,10 +369,10 @@ namespace DraroNixSandbox
                 m_fRandLikelihoodOfFallingObjs = 30;
             }
 
-            if (LWGameplaySession.ComboManager != null && LWGameplaySession.ComboManager.ComboStatus == LWDefs.COMBO_STATUS.SUCCEED)
+            if (LWGameplaySession.ComboManager != null && LWGameplaySession.ComboManager.ComboStatus == LWDefs.COMBO_STATUS.COMPLETE)
             {
                 m_fRandLikelihoodOfFallingObjs = 3;
-                LWGameplaySession.ComboManager.ComboStatus = LWDefs.COMBO_STATUS.NO_COMBO;
+                LWGameplaySession.ComboManager.ComboStatus = LWDefs.COMBO_STATUS.INVALID;
             }
             // decrement some "like every sec" timers
             intCurTimeUntilNextObjectFalls--;
@@ -380,7 +380,7 @@ namespace DraroNixSandbox
 
             // check if it's time for enemies or pickups to fall from the sky
             if (m_bScenePaused == false &&
-                m_gameplayStatus == LWDefs.GAMEPLAY_STATUS.READY_TO_PLAY &&
+                m_gameplayStatus == LWDefs.GAMEPLAY_STATUS.IN_PROGRESS &&
                 intCurTimeUntilNextObjectFalls <= 0)
             {
                 LWBasicObject objToDrop = null;
@@ -463,7 +463,7 @@ namespace DraroNixSandbox
 
 
             // check to see if the stopwatch time bonus should be dropped
-            if (m_bScenePaused == false && m_gameplayStatus == LWDefs.GAMEPLAY_STATUS.READY_TO_PLAY)
+            if (m_bScenePaused == false && m_gameplayStatus == LWDefs.GAMEPLAY_STATUS.IN_PROGRESS)
             {
                 m_intStopwatchCountdown--;
 
@@ -549,7 +549,7 @@ namespace DraroNixSandbox
 
 
             // check flying cat
-            if (m_bScenePaused == false && m_gameplayStatus == LWDefs.GAMEPLAY_STATUS.READY_TO_PLAY && LWGameplaySession.GetNumItemsInRoulettePowerupList() != 0)
+            if (m_bScenePaused == false && m_gameplayStatus == LWDefs.GAMEPLAY_STATUS.IN_PROGRESS && LWGameplaySession.GetNumItemsInRoulettePowerupList() != 0)
             {
                 if (m_gameobjFlyingCat == null)
                 {
@@ -637,7 +637,7 @@ namespace DraroNixSandbox
                         }
 
                         m_objKevinsRemote = (LWGameObject)CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("ES7_KevinsRemote"), true);
-                        Vector2 v2Pos = m_mapTilemaps[(int)LWDefs.TILEMAP_LAYER_MAIN].CalcRandomPositionFromZoneIndex(2);
+                        Vector2 v2Pos = m_mapTilemaps[LWDefs.TILEMAP_LAYER_MAIN].CalcRandomPositionFromZoneIndex(2);
                         m_objKevinsRemote.SetPosition(v2Pos.X, v2Pos.Y);
                         m_objKevinsRemote.IgnoreGlobalTintOverride = true;
                         this.ObjectTintOverride = Color.Black;
@@ -742,7 +742,7 @@ namespace DraroNixSandbox
 
 
             // check victory condition
-            if (m_gameplayStatus == LWDefs.GAMEPLAY_STATUS.VICTORY)
+            if (m_gameplayStatus == LWDefs.GAMEPLAY_STATUS.POSTGAME_VICTORY)
             {
                 // win after a pause so that we can see all collected gifts
                 m_intVictoryTextCountdown--;
@@ -750,7 +750,7 @@ namespace DraroNixSandbox
                 if (m_intVictoryTextCountdown < 0)
                 {
                     m_intVictoryTextCountdown = LWDefs.INVALID_DATA;
-                    m_gameplayStatus = LWDefs.GAMEPLAY_STATUS.VICTORY_LOCKED;
+                    m_gameplayStatus = LWDefs.GAMEPLAY_STATUS.POSTGAME_STATS;
 
                     LWUIManager.HideUIObjectInScreen("MainHUD", "VictoryText");
                     LWUIManager.SetActiveWindowByName("PostGameStatsWnd");
@@ -758,7 +758,7 @@ namespace DraroNixSandbox
                     return;
                 }
             }
-            else if (m_gameplayStatus == LWDefs.GAMEPLAY_STATUS.FAILURE)
+            else if (m_gameplayStatus == LWDefs.GAMEPLAY_STATUS.DEFEAT)
             {
                 m_intTimeUpTextCountdown--;
 
@@ -770,7 +770,7 @@ namespace DraroNixSandbox
                     return;
                 }
             }
-            else if (m_gameplayStatus == LWDefs.GAMEPLAY_STATUS.READY_TO_PLAY)
+            else if (m_gameplayStatus == LWDefs.GAMEPLAY_STATUS.IN_PROGRESS)
             {
                 // did we get all the gifts or destroy the heart boss?
                 if ((m_intVictoryCondition_TotalGifts != LWDefs.INVALID_DATA &&
@@ -778,7 +778,7 @@ namespace DraroNixSandbox
                     (m_objKevinsHeart != null && 
                      m_objKevinsHeart.IsDestroyed() == true))
                 {
-                    m_gameplayStatus = LWDefs.GAMEPLAY_STATUS.VICTORY;
+                    m_gameplayStatus = LWDefs.GAMEPLAY_STATUS.POSTGAME_VICTORY;
                     m_intVictoryTextCountdown = 500;
 
                     LWUIObject victoryText = LWUIManager.FindUIObjectInScreen("MainHUD", "VictoryText");
@@ -898,15 +898,15 @@ namespace DraroNixSandbox
             // movement
             // Use a float value so that the stick has analog control.
             float f2 = GamePad.GetState(playerIndexIn).ThumbSticks.Left.X;
-            objectIn.AdjustXVelocity(f2);
+            objectIn.AdjustXVelocity(f2, false);
 
             if (LWInputHandler.IsButtonDown(playerIndexIn, Buttons.DPadLeft))
             {
-                objectIn.AdjustXVelocity(-0.5f);
+                objectIn.AdjustXVelocity(-0.5f, false);
             }
             if (LWInputHandler.IsButtonDown(playerIndexIn, Buttons.DPadRight))
             {
-                objectIn.AdjustXVelocity(0.5f);
+                objectIn.AdjustXVelocity(0.5f, false);
             }
         }
 
@@ -984,11 +984,11 @@ namespace DraroNixSandbox
 
             if (LWInputHandler.IsKeyDown(Keys.Left))
             {
-                objectIn.AdjustXVelocity(-0.5f);
+                objectIn.AdjustXVelocity(-0.5f, false);
             }
             if (LWInputHandler.IsKeyDown(Keys.Right))
             {
-                objectIn.AdjustXVelocity(0.5f);
+                objectIn.AdjustXVelocity(0.5f, false);
             }
         }
 
@@ -1196,7 +1196,7 @@ namespace DraroNixSandbox
                 m_objKevinsFist_Right.WasHandPlaced = true;
 
                 m_objKevinsRemote = (LWGameObject)CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("ES7_KevinsRemote"), true);
-                Vector2 v2Pos = m_mapTilemaps[(int)LWDefs.TILEMAP_LAYER_MAIN].CalcRandomPositionFromZoneIndex(2);
+                Vector2 v2Pos = m_mapTilemaps[LWDefs.TILEMAP_LAYER_MAIN].CalcRandomPositionFromZoneIndex(2);
                 m_objKevinsRemote.SetPosition(v2Pos.X, v2Pos.Y);
                 m_objKevinsRemote.IgnoreGlobalTintOverride = true;
                 this.ObjectTintOverride = Color.Black;
@@ -1337,7 +1337,7 @@ namespace DraroNixSandbox
             LWGameplaySession.RemainingContinues = 2;
 
             LWUIManager.MainGameScene.LoadScene("ES7_MainMenu_BG");
-            LWUIManager.MainGameScene.SetGameplayStatus(LWDefs.GAMEPLAY_STATUS.TEST_ROOM);
+            LWUIManager.MainGameScene.SetGameplayStatus(LWDefs.GAMEPLAY_STATUS.PREGAME_COUNTDOWN);
             LWUIManager.SetActiveWindowByName("MainMenuWnd");
         }
     }

@@ -76,7 +76,7 @@ namespace DraroNix
 
             // If our object currently has an incline tile atop it, keep it on the slope.
             // Standard tile types are ignored, as they don't affect positioning
-            if (m_tileAtop != null && m_tileAtop.GetTileType() == LWDefs.TILE_TYPE_INCLINE_R)
+            if (m_tileAtop != null && m_tileAtop.GetTileType() == (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_SE)
             {
                 Rectangle rectTileBounds = m_tilemapParent.GetTileRectAtPosition((int)(m_tileAtop.GetXPos()), (int)(m_tileAtop.GetYPos()));
                 LWLine lineRight = new LWLine(rectTileBounds.Left, rectTileBounds.Bottom, rectTileBounds.Right, rectTileBounds.Top);
@@ -281,11 +281,11 @@ namespace DraroNix
         {
             LWLine tileHitLine = null;
 
-            if (intTileTypeIn == LWDefs.TILE_TYPE_INCLINE_L || intTileTypeIn == LWDefs.TILE_TYPE_HALF_INCLINE_L)
+            if (intTileTypeIn == (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NE || intTileTypeIn == (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_SW)
             {
                 tileHitLine = new LWLine(rectHit.Left, rectHit.Top, rectHit.Right, rectHit.Bottom);
             }
-            else if (intTileTypeIn == LWDefs.TILE_TYPE_INCLINE_R || intTileTypeIn == LWDefs.TILE_TYPE_HALF_INCLINE_R)
+            else if (intTileTypeIn == (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_SE || intTileTypeIn == (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NW)
             {
                 tileHitLine = new LWLine(rectHit.Left, rectHit.Bottom, rectHit.Right, rectHit.Top);
             }
@@ -330,14 +330,14 @@ namespace DraroNix
                 bool bDiagonalHitX;
                 if (tileObject != null)
                 {
-                    if (tileObject.GetTileType() == LWDefs.TILE_TYPE_STANDARD)
+                    if (tileObject.GetTileType() == (int)LWTilemapObject.TILE_TYPE.BLOCKED)
                     {
                         switch (m_intCollisionBehavior)
                         {
-                            case LWDefs.COLLISIONTYPE_REBOUND:
+                            case (int)LWDefs.COLLISION_BEHAVIORS.REBOUND:
                                 OnCollision_Rebound(m_tilemapParent.GetTileRectAtPosition((int)(m_v3Position.X), (int)(m_v3Position.Y)));
                                 break;
-                            case LWDefs.COLLISIONTYPE_DEFAULT:
+                            case (int)LWDefs.COLLISION_BEHAVIORS.DEFAULT:
                                 if (tileObject.SpriteManager != null && m_strObjRuleToApply != "")
                                 {
                                     tileObject.ApplyObjectRule(m_strObjRuleToApply, this);
@@ -349,7 +349,7 @@ namespace DraroNix
                         }
                     }
                     // also perform the equation if the player is hitting a diagonal block head-on...
-                    else if (tileObject.GetTileType() >= LWDefs.TILE_TYPE_INCLINE_L && tileObject.GetTileType() <= LWDefs.TILE_TYPE_HALF_INCLINE_R)
+                    else if (tileObject.GetTileType() >= (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NE && tileObject.GetTileType() <= (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NW)
                     {
                         bDiagonalHitY = OnCollision_Default_Diagonal(m_tilemapParent.GetTileRectAtPosition((int)(m_v3Position.X), (int)(m_v3Position.Y)), tileObject.GetTileType());
                         if (bDiagonalHitY == true && this.GetCurrentAnimation() != "Jumping")
@@ -364,13 +364,13 @@ namespace DraroNix
                     tileObject = m_tilemapParent.GetTilemapObjectAtPosition((int)(m_v3Position.X), (int)(m_v3Position.Y) + 1);
                     if (tileObject != null && tileObject != m_tileAtop)
                     {
-                        if (tileObject.GetTileType() == LWDefs.TILE_TYPE_STANDARD)
+                        if (tileObject.GetTileType() == (int)LWTilemapObject.TILE_TYPE.BLOCKED)
                         {
                             switch (m_intCollisionBehavior)
                             {
-                                case LWDefs.COLLISIONTYPE_REBOUND:
+                                case (int)LWDefs.COLLISION_BEHAVIORS.REBOUND:
                                     break;
-                                case LWDefs.COLLISIONTYPE_DEFAULT:
+                                case (int)LWDefs.COLLISION_BEHAVIORS.DEFAULT:
                                     if (this.GetCurrentAnimation() != "Jumping")
                                     {
                                         SetTileATop(tileObject);
@@ -381,7 +381,7 @@ namespace DraroNix
                                     break;
                             }
                         }
-                        else if (tileObject.GetTileType() >= LWDefs.TILE_TYPE_INCLINE_L && tileObject.GetTileType() <= LWDefs.TILE_TYPE_HALF_INCLINE_R)
+                        else if (tileObject.GetTileType() >= (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NE && tileObject.GetTileType() <= (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NW)
                         {
                             bDiagonalHitX = OnCollision_Default_Diagonal(m_tilemapParent.GetTileRectAtPosition((int)(m_v3Position.X), (int)(m_v3BasePosition.Y) - 1), tileObject.GetTileType());
                             if (bDiagonalHitX == true && this.GetCurrentAnimation() != "Jumping")

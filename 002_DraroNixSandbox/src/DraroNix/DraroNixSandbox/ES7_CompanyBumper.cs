@@ -21,7 +21,7 @@ namespace DraroNixSandbox
             this.ScreenName = "CompanyBumperWnd";
             m_intScreenTime = 0;
 
-            m_uiobjBGImage = NewUIObject("Logo", 0, 0);
+            m_uiobjBGImage = NewUIObject("Logo", 0, 0, "");
             m_uiobjBGImage.LoadContent(LWFileManager.ContentManager, "ES7_JalmetroBumper");
             m_uiobjBGImage.SetScale(3);
             m_uiobjBGImage.Alpha = 0;

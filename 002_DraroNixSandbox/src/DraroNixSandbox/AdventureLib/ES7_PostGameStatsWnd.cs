@@ -76,7 +76,7 @@ namespace DraroNixSandbox
             }
 
             // We need to set this button's text differently if we are being opened after a game-over:
-            if (LWUIManager.MainGameScene.GameplayStatus == LWDefs.GAMEPLAY_STATUS.GAME_OVER)
+            if (LWUIManager.MainGameScene.GameplayStatus == LWDefs.GAMEPLAY_STATUS.DEFEAT)
             {
                 if (LWGameplaySession.RemainingContinues > 0)
                 {
@@ -144,7 +144,7 @@ namespace DraroNixSandbox
                 }
 
                 // If this was a "failure" scene, then we need to do something different:
-                if (LWUIManager.MainGameScene.GameplayStatus == LWDefs.GAMEPLAY_STATUS.GAME_OVER)
+                if (LWUIManager.MainGameScene.GameplayStatus == LWDefs.GAMEPLAY_STATUS.DEFEAT)
                 {
                     if (LWGameplaySession.RemainingContinues > 0)
                     {

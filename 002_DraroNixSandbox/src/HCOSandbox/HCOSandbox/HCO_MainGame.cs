@@ -51,7 +51,7 @@ namespace DraroNixSandbox
 
             m_gameobjHelicopter.DirectionCalculator = new LWDirectionCalculator();
             m_gameobjHelicopter.DirectionCalculator.AutoRotationTimerGoal = 50;
-            m_gameobjHelicopter.DirectionCalculator.DirectionCalcType = LWDirectionCalculator.DirectionCalcTypeEnum.StandardEightDirAutoRotate;
+            m_gameobjHelicopter.DirectionCalculator.DirectionCalcType = (int)LWDirectionCalculator.DIRECTION_CALC_TYPES.SIDESCROLLING_HELI;
 
             AddObjectToGroup(m_gameobjHelicopter, LWDefs.GAMEOBJ_LAYER_PLAYER);
 
@@ -60,15 +60,15 @@ namespace DraroNixSandbox
             LWGameObject gameobjNew;
             if (LWRandomizer.GetRandomNumber(30, 1) == 1)
             {
-                gameobjNew = CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("Heligame_Obj_Man_Buisiness_01"), true);
+                gameobjNew = (LWGameObject)CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("Heligame_Obj_Man_Buisiness_01"), true);
             }
             else if (LWRandomizer.GetRandomNumber(4, 1) != 1)
             {
-                gameobjNew = CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("Heligame_Obj_Man_01"), true);
+                gameobjNew = (LWGameObject)CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("Heligame_Obj_Man_01"), true);
             }
             else
             {
-                gameobjNew = CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("Heligame_Obj_Man_02"), true);
+                gameobjNew = (LWGameObject)CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("Heligame_Obj_Man_02"), true);
             }
             if (gameobjNew != null)
             {
@@ -93,22 +93,22 @@ namespace DraroNixSandbox
                 KeyboardState kyboardstateCurUpdate_Left = Keyboard.GetState();
                 if (kyboardstateCurUpdate_Left.IsKeyDown(Keys.Left) == true)
                 {
-                    m_gameobjHelicopter.AdjustXVelocity(-0.5f);
+                    m_gameobjHelicopter.AdjustXVelocity(-0.5f, false);
                 }
                 KeyboardState kyboardstateCurUpdate_Right = Keyboard.GetState();
                 if (kyboardstateCurUpdate_Right.IsKeyDown(Keys.Right) == true)
                 {
-                    m_gameobjHelicopter.AdjustXVelocity(0.5f);
+                    m_gameobjHelicopter.AdjustXVelocity(0.5f, false);
                 }
                 KeyboardState kyboardstateCurUpdate_Left2 = Keyboard.GetState();
                 if (kyboardstateCurUpdate_Left2.IsKeyDown(Keys.Up) == true)
                 {
-                    m_gameobjHelicopter.AdjustYVelocity(-0.5f);
+                    m_gameobjHelicopter.AdjustYVelocity(-0.5f, false);
                 }
                 KeyboardState kyboardstateCurUpdate_Right3 = Keyboard.GetState();
                 if (kyboardstateCurUpdate_Right3.IsKeyDown(Keys.Down) == true)
                 {
-                    m_gameobjHelicopter.AdjustYVelocity(0.5f);
+                    m_gameobjHelicopter.AdjustYVelocity(0.5f, false);
                 }
 
 
@@ -123,15 +123,15 @@ namespace DraroNixSandbox
                                 LWGameObject gameobjNew;
                                 if (LWRandomizer.GetRandomNumber(30, 1) == 1)
                                 {
-                                    gameobjNew = CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("Heligame_Obj_Man_Buisiness_01"), true);
+                                    gameobjNew = (LWGameObject)CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("Heligame_Obj_Man_Buisiness_01"), true);
                                 }
                                 else if (LWRandomizer.GetRandomNumber(4, 1) != 1)
                                 {
-                                    gameobjNew = CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("Heligame_Obj_Man_01"), true);
+                                    gameobjNew = (LWGameObject)CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("Heligame_Obj_Man_01"), true);
                                 }
                                 else
                                 {
-                                    gameobjNew = CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("Heligame_Obj_Man_02"), true);
+                                    gameobjNew = (LWGameObject)CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("Heligame_Obj_Man_02"), true);
                                 }
                                 if (gameobjNew != null)
                                 {
@@ -143,7 +143,7 @@ namespace DraroNixSandbox
                                     gameobjNew.SetTilemapParent(this.GetTilemap_Main());
                                     gameobjNew.SetHitCheckTilemapParent(true);
                                     gameobjNew.ShouldHitCheckEnemyLayer = true;
-                                    gameobjNew.AdjustXVelocity(m_gameobjHelicopter.GetXVelocity() / 3);
+                                    gameobjNew.AdjustXVelocity(m_gameobjHelicopter.GetXVelocity() / 3, false);
                                     gameobjNew.FrictionX = 0.1f;
                                 }
                             }
@@ -157,28 +157,28 @@ namespace DraroNixSandbox
                     GamePadThumbSticks axisGameThumbsticks = stateGamepadLeft2.ThumbSticks;
 
                     float fAdjust = axisGameThumbsticks.Left.X;
-                    m_gameobjHelicopter.AdjustXVelocity(fAdjust);
+                    m_gameobjHelicopter.AdjustXVelocity(fAdjust, false);
 
                     fAdjust = GamePad.GetState(PlayerIndex.One).ThumbSticks.Left.Y;
-                    m_gameobjHelicopter.AdjustYVelocity(-1 * fAdjust);
+                    m_gameobjHelicopter.AdjustYVelocity(-1 * fAdjust, false);
 
 
                     if (LWInputHandler.IsButtonDown(PlayerIndex.One, Buttons.DPadLeft))
                     {
-                        m_gameobjHelicopter.AdjustXVelocity(-0.5f);
+                        m_gameobjHelicopter.AdjustXVelocity(-0.5f, false);
                     }
                     if (LWInputHandler.IsButtonDown(PlayerIndex.One, Buttons.DPadRight))
                     {
-                        m_gameobjHelicopter.AdjustXVelocity(0.5f);
+                        m_gameobjHelicopter.AdjustXVelocity(0.5f, false);
                     }
 
                     if (LWInputHandler.IsButtonDown(PlayerIndex.One, Buttons.DPadUp))
                     {
-                        m_gameobjHelicopter.AdjustYVelocity(-0.5f);
+                        m_gameobjHelicopter.AdjustYVelocity(-0.5f, false);
                     }
                     if (LWInputHandler.IsButtonDown(PlayerIndex.One, Buttons.DPadDown))
                     {
-                        m_gameobjHelicopter.AdjustYVelocity(0.5f);
+                        m_gameobjHelicopter.AdjustYVelocity(0.5f, false);
                     }
 
                     if (m_gameobjHelicopter.GetXVelocity() != 0 || m_gameobjHelicopter.GetYVelocity() != 0)

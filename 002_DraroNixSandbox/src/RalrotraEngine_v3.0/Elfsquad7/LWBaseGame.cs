@@ -299,28 +299,28 @@ namespace DraroNixSandbox
                         if (LWInputHandler.WasButtonPressed(PlayerIndex.One, Buttons.Start)
                             || LWInputHandler.WasButtonPressed(PlayerIndex.One, Buttons.A))
                         {
-                            LWGameplaySession.GetPlayer(0).InputType = LWDefs.INPUT_TYPE.IT_CONTROLLER1;
+                            LWGameplaySession.GetPlayer(0).InputType = LWDefs.INPUT_TYPE.CONTROLLER_1;
                             m_TitleScreen.WaitingForInitialPlayer = false;
                             LWGameplaySession.LeadPlayerIndex = 0;
                         }
                         else if (LWInputHandler.WasButtonPressed(PlayerIndex.Two, Buttons.Start)
                             || LWInputHandler.WasButtonPressed(PlayerIndex.Two, Buttons.A))
                         {
-                            LWGameplaySession.GetPlayer(1).InputType = LWDefs.INPUT_TYPE.IT_CONTROLLER2;
+                            LWGameplaySession.GetPlayer(1).InputType = LWDefs.INPUT_TYPE.CONTROLLER_2;
                             m_TitleScreen.WaitingForInitialPlayer = false;
                             LWGameplaySession.LeadPlayerIndex = 1;
                         }
                         else if (LWInputHandler.WasButtonPressed(PlayerIndex.Three, Buttons.Start)
                             || LWInputHandler.WasButtonPressed(PlayerIndex.Three, Buttons.A))
                         {
-                            LWGameplaySession.GetPlayer(2).InputType = LWDefs.INPUT_TYPE.IT_CONTROLLER3;
+                            LWGameplaySession.GetPlayer(2).InputType = LWDefs.INPUT_TYPE.CONTROLLER_3;
                             m_TitleScreen.WaitingForInitialPlayer = false;
                             LWGameplaySession.LeadPlayerIndex = 2;
                         }
                         else if (LWInputHandler.WasButtonPressed(PlayerIndex.Four, Buttons.Start)
                             || LWInputHandler.WasButtonPressed(PlayerIndex.Four, Buttons.A))
                         {
-                            LWGameplaySession.GetPlayer(3).InputType = LWDefs.INPUT_TYPE.IT_CONTROLLER4;
+                            LWGameplaySession.GetPlayer(3).InputType = LWDefs.INPUT_TYPE.CONTROLLER_4;
                             m_TitleScreen.WaitingForInitialPlayer = false;
                             LWGameplaySession.LeadPlayerIndex = 3;
                         }
@@ -330,7 +330,7 @@ namespace DraroNixSandbox
                 {
                     LWUIManager.SetActiveWindowByName("MainMenuWnd");
                     m_MainGame.LoadScene("ES7_MainMenu_BG");
-                    m_MainGame.SetGameplayStatus(LWDefs.GAMEPLAY_STATUS.GS_WAITINGFORPLAYERINPUT);
+                    m_MainGame.SetGameplayStatus(LWDefs.GAMEPLAY_STATUS.PREGAME_COUNTDOWN);
 
                     if (LWEngine.DebugMode_LeadPlayerControlsAllPlayers)
                     {

@@ -167,7 +167,7 @@ namespace DraroNixSandbox
             base.UpdateObject(GameTimeIn);
 
             // Moves this object from the Unjoined mode to the Joined mode if the player presses any input key
-            if (m_Player.InputType != LWDefs.INPUT_TYPE.NONE)
+            if (m_Player.InputType != LWDefs.INPUT_TYPE.INVALID)
             {
                 if (m_strScreenMode == CHOOSECHARWND_MODE_PLAYER_NOT_JOINED)
                 {
@@ -176,7 +176,7 @@ namespace DraroNixSandbox
             }
 
             // Don't continue playing unless a player has been assigned to this object
-            if (m_Player.InputType == LWDefs.INPUT_TYPE.NONE)
+            if (m_Player.InputType == LWDefs.INPUT_TYPE.INVALID)
             {
                 return;
             }
@@ -186,7 +186,7 @@ namespace DraroNixSandbox
             {
                 this.HandleKeyboardInput();
             }
-            else if (m_Player.InputType <= LWDefs.INPUT_TYPE.CONTROLLER4)
+            else if (m_Player.InputType <= LWDefs.INPUT_TYPE.CONTROLLER_4)
             {
                 this.HandleControllerInput();
             }
@@ -213,8 +213,8 @@ namespace DraroNixSandbox
         /// </summary>
         private void HandleControllerInput()
         {
-            if (LWInputHandler.WasButtonPressed(m_Player.InputType, Buttons.B) ||
-                LWInputHandler.WasButtonPressed(m_Player.InputType, Buttons.Back))
+            if (LWInputHandler.WasButtonPressed((PlayerIndex)m_Player.InputType, Buttons.B) ||
+                LWInputHandler.WasButtonPressed((PlayerIndex)m_Player.InputType, Buttons.Back))
             {
                 if (m_strScreenMode == CHOOSECHARWND_MODE_PLAYER_READY_TO_PLAY)
                 {
@@ -232,7 +232,7 @@ namespace DraroNixSandbox
                     }
                     else
                     {
-                        m_Player.InputType = LWDefs.INPUT_TYPE.NONE;
+                        m_Player.InputType = LWDefs.INPUT_TYPE.INVALID;
                     }
                 }
             }
@@ -243,10 +243,10 @@ namespace DraroNixSandbox
                 return;
             }
 
-            if (m_Player.InputType <= LWDefs.INPUT_TYPE.CONTROLLER4)
+            if (m_Player.InputType <= LWDefs.INPUT_TYPE.CONTROLLER_4)
             {
-                if (LWInputHandler.WasButtonPressed(m_Player.InputType, Buttons.LeftThumbstickRight) ||
-                    LWInputHandler.WasButtonPressed(m_Player.InputType, Buttons.DPadRight))
+                if (LWInputHandler.WasButtonPressed((PlayerIndex)m_Player.InputType, Buttons.LeftThumbstickRight) ||
+                    LWInputHandler.WasButtonPressed((PlayerIndex)m_Player.InputType, Buttons.DPadRight))
                 {
                     if (m_templateCurrentCharacter != null)
                     {
@@ -257,10 +257,10 @@ namespace DraroNixSandbox
                 }
             }
 
-            if (m_Player.InputType <= LWDefs.INPUT_TYPE.CONTROLLER4)
+            if (m_Player.InputType <= LWDefs.INPUT_TYPE.CONTROLLER_4)
             {
-                if (LWInputHandler.WasButtonPressed(m_Player.InputType, Buttons.LeftThumbstickLeft) ||
-                    LWInputHandler.WasButtonPressed(m_Player.InputType, Buttons.DPadLeft))
+                if (LWInputHandler.WasButtonPressed((PlayerIndex)m_Player.InputType, Buttons.LeftThumbstickLeft) ||
+                    LWInputHandler.WasButtonPressed((PlayerIndex)m_Player.InputType, Buttons.DPadLeft))
                 {
                     if (m_templateCurrentCharacter != null)
                     {
@@ -271,8 +271,8 @@ namespace DraroNixSandbox
                 }
             }
 
-            if (LWInputHandler.WasButtonPressed(m_Player.InputType, Buttons.A) ||
-                LWInputHandler.WasButtonPressed(m_Player.InputType, Buttons.Start))
+            if (LWInputHandler.WasButtonPressed((PlayerIndex)m_Player.InputType, Buttons.A) ||
+                LWInputHandler.WasButtonPressed((PlayerIndex)m_Player.InputType, Buttons.Start))
             {
                 if (m_strScreenMode == CHOOSECHARWND_MODE_PLAYER_JOINED)
                 {
