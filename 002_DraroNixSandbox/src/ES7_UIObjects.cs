@@ -216,6 +216,10 @@ namespace DraroNixSandbox
                     }
                     LWUIManager.SetActiveWindowByName("IntroWnd"); 
                 }
+                else
+                {
+                    LWUIManager.SetActiveWindowByName("TrialWnd");
+                }
             }
         }
     }

@@ -324,6 +324,12 @@ namespace DraroNixSandbox
                             m_TitleScreen.WaitingForInitialPlayer = false;
                             LWGameplaySession.LeadPlayerIndex = 3;
                         }
+                        else if (LWInputHandler.WasKeyPressed(Keys.Enter))
+                        {
+                            LWGameplaySession.GetPlayer(0).InputType = LWDefs.INPUT_TYPE.KEYBOARD;
+                            m_TitleScreen.WaitingForInitialPlayer = false;
+                            LWGameplaySession.LeadPlayerIndex = 0;
+                        }
                     }
                 }
                 else
