@@ -762,7 +762,7 @@ namespace DraroNixSandbox
             {
                 m_intTimeUpTextCountdown--;
 
-                if (m_intTimeUpTextCountdown < 0)
+                if (m_intTimeUpTextCountdown == 0)
                 {
                     LWUIManager.HideUIObjectInScreen("MainHUD", "TimeUpText");
                     LWUIManager.SetActiveWindowByName("PostGameStatsWnd");
