@@ -79,6 +79,19 @@ namespace Elfsquad7.Tests
             Assert.True(m_game.WaitUntil(() => LWUIManager.GetActiveWindowName() == strWindow, 5), "expected " + strWindow + ", is " + m_game.ActiveWindow);
         }
 
+        // From the title screen to the first level on the keys: Enter, Story, Enter, ready with Enter, skip the intro with Escape
+        void StartLevelOnKeys()
+        {
+            ToTitleScreen();
+            m_game.PressKey(Keys.Enter);
+            AssertWindow("MainMenuWnd");
+            SelectWithKeys("MainMenuWnd", o => o.InternalName == "StoryBG");
+            m_game.PressKey(Keys.Enter);
+            m_game.PressKey(Keys.Enter);
+            m_game.PressKey(Keys.Escape);
+            AssertWindow("MainHUD");
+        }
+
         // With no pad: Enter on the title screen makes player 1 the lead on the keyboard, who goes through the main menu,
         // the character screen (Right, Space) and the intro (Space) to the first level, and moves and jumps there with the keys
         [Fact]
@@ -316,17 +329,35 @@ namespace Elfsquad7.Tests
 
             try
             {
-                SelectWithKeys("MainMenuWnd", o => o.InternalName == "StoryBG");
-                m_game.PressKey(Keys.Enter);
-                m_game.PressKey(Keys.Enter);
-                m_game.PressKey(Keys.Escape);
-                AssertWindow("MainHUD");
+                StartLevelOnKeys();
                 Assert.Empty(m_game.Get(() => ((List<LWBasicObject>)Field(Hero(0), "m_aAttachedObjects")).Where(o => o.InternalName == "PlayerHUDArrow" && !o.IsDestroyed()).ToList()));
             }
             finally
             {
                 m_game.Do(() => LWGameplaySession.TogglePlayerArrows());
             }
+        }
+
+        // Time up: the post-game stats come up once (their input countdown runs down instead of restarting every frame)
+        // and offer a retry, which reloads the level with one continue less
+        [Fact]
+        public void TimeUpShowsThePostGameStatsOnceAndRetryReloadsTheLevel()
+        {
+            StartLevelOnKeys();
+            m_game.Do(() => LWUIManager.MainGameScene.GameTimer = 2);
+            Assert.True(m_game.WaitUntil(() => LWUIManager.GetActiveWindowName() == "PostGameStatsWnd", 500));
+            Assert.Equal(LWDefs.GAMEPLAY_STATUS.DEFEAT, m_game.Get(() => LWUIManager.MainGameScene.GameplayStatus));
+            Func<int> countdown = () => m_game.Get(() => (int)Field(LWUIManager.FindWindowByName("PostGameStatsWnd"), "m_intInputCountdown"));
+            int intCountdown = countdown();
+            m_game.Frames(20);
+            Assert.Equal(intCountdown - 20, countdown());
+            Assert.Equal("Retry (2)", m_game.Get(() => LWUIManager.FindUIObjectInScreen("PostGameStatsWnd", "BBtn").Text));
+
+            m_game.PressKey(Keys.Enter);
+            AssertWindow("MainHUD");
+            Assert.Equal(LWDefs.GAMEPLAY_STATUS.IN_PROGRESS, m_game.Get(() => LWUIManager.MainGameScene.GameplayStatus));
+            Assert.Equal("ES7_Level1_1", m_game.Get(() => LWUIManager.MainGameScene.SceneName));
+            Assert.Equal(1, m_game.Get(() => LWGameplaySession.RemainingContinues));
         }
 
         // Exit on the main menu asks the game to exit (Game.Exit: the Exiting event; cancelled here to keep the shared game)
