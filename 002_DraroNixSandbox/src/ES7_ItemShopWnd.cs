@@ -429,7 +429,7 @@ namespace DraroNixSandbox
 						
 						if( container != null )
 						{
-							container.CreateFile("RudolfatronUnlocked.txt");
+							container.CreateFile("RudolfatronUnlocked.txt").Dispose();
 							container.Dispose();
 						}
 					}
@@ -445,7 +445,7 @@ namespace DraroNixSandbox
 						
 						if( container != null )
 						{
-							container.CreateFile("SantaUnlocked.txt");
+							container.CreateFile("SantaUnlocked.txt").Dispose();
 							container.Dispose();
 						}
 					}

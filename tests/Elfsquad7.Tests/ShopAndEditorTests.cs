@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using DraroNix;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -159,14 +160,16 @@ namespace Elfsquad7.Tests
                 Assert.True(m_game.Get(() => Play.Scene.IsEditorEnabled()), "E did not enter the editor");
                 Assert.True(m_game.Get(() => Play.Scene.ScenePaused));
 
-                // an object dropped as the editor's mouse click drops it: at the editor nub, which follows the mouse and camera
-                m_game.Do(() =>
+                // an object dropped as the editor's left click drops it (LWGameScene.HandleEditorInput): at the editor nub,
+                // which follows the mouse and the camera
+                Vector2 v2Placed = m_game.Get(() =>
                 {
-                    LWObjectTemplate template = LWObjectTemplateLibrary.FindTemplate(Toy);
-                    LWBasicObject placed = Play.Scene.CreateObjectFromTemplate(template, true);
-                    placed.SetPosition(333.5f, 222.25f);
+                    LWBasicObject nub = (LWBasicObject)typeof(LWGameScene).GetField("m_gameobjEditorNub", AnyMember).GetValue(Play.Scene);
+                    LWBasicObject placed = Play.Scene.CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate(Toy), true);
+                    placed.SetPosition(nub.GetXPos(), nub.GetYPos());
                     placed.SetTilemapParent(Play.Scene.GetTilemap_Main());
                     placed.WasPlacedByEditor = true;
+                    return new Vector2(placed.GetXPos(), placed.GetYPos());
                 });
 
                 m_game.KeyDown(Keys.LeftControl);
@@ -186,12 +189,12 @@ namespace Elfsquad7.Tests
                     try { Play.StartLevel(Level, 2); return null; }
                     catch (Exception e) { return e; }
                 });
-                Assert.True(loadError == null, "the saved copy does not load: " + loadError);
+                Assert.True(loadError == null, "the saved copy (object placed at " + v2Placed + ") does not load: " + loadError);
                 m_game.Frames(1);
                 var reloaded = m_game.Get(() => new
                 {
                     Timer = Play.Scene.GameTimer, Target = Play.Scene.m_intVictoryCondition_TotalGifts, Next = Play.Scene.NextLevel, Color = Play.Scene.BGColor,
-                    Toys = (int)Play.Layer(LWDefs.GAMEOBJ_LAYER_PICKUP).Concat(Play.Layer(LWDefs.GAMEOBJ_LAYER_ENEMY)).Count(o => o.GetTemplateInternalName() == Toy && (int)o.GetXPos() == 333)
+                    Toys = (int)Play.Layer(LWDefs.GAMEOBJ_LAYER_PICKUP).Concat(Play.Layer(LWDefs.GAMEOBJ_LAYER_ENEMY)).Count(o => o.GetTemplateInternalName() == Toy && (int)o.GetXPos() == (int)v2Placed.X)
                 });
                 string[] astrSavedObjects = File.ReadAllLines(strSaved).Where(l => l.StartsWith("[OBJECT]|")).ToArray();
                 Assert.Multiple(
