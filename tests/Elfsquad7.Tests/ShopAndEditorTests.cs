@@ -49,6 +49,17 @@ namespace Elfsquad7.Tests
             Assert.Equal(strItem, SelectedItem);
         }
 
+        // Ctrl+S in the editor, then Escape out of it
+        void SaveAndLeaveTheEditor()
+        {
+            m_game.KeyDown(Keys.LeftControl);
+            m_game.Frames(1);
+            m_game.PressKey(Keys.S);
+            m_game.KeyUp(Keys.LeftControl);
+            m_game.Frames(1);
+            m_game.PressKey(Keys.Escape);
+        }
+
         // The unlock file is there and closed (nobody holds it open)
         void AssertUnlockFileWritten(string strName)
         {
@@ -172,14 +183,8 @@ namespace Elfsquad7.Tests
                     return new Vector2(placed.GetXPos(), placed.GetYPos());
                 });
 
-                m_game.KeyDown(Keys.LeftControl);
-                m_game.Frames(1);
-                m_game.PressKey(Keys.S);
-                m_game.KeyUp(Keys.LeftControl);
-                m_game.Frames(1);
+                SaveAndLeaveTheEditor();
                 Assert.True(File.Exists(strSaved), "Ctrl+S did not save " + Level + ".Scene in the storage container");
-
-                m_game.PressKey(Keys.Escape);
                 Assert.False(m_game.Get(() => Play.Scene.IsEditorEnabled()), "Escape did not leave the editor");
                 Assert.False(m_game.Get(() => Play.Scene.ScenePaused));
 
@@ -197,12 +202,18 @@ namespace Elfsquad7.Tests
                     Toys = (int)Play.Layer(LWDefs.GAMEOBJ_LAYER_PICKUP).Concat(Play.Layer(LWDefs.GAMEOBJ_LAYER_ENEMY)).Count(o => o.GetTemplateInternalName() == Toy && (int)o.GetXPos() == (int)v2Placed.X)
                 });
                 string[] astrSavedObjects = File.ReadAllLines(strSaved).Where(l => l.StartsWith("[OBJECT]|")).ToArray();
+
+                // a second editing session on the reloaded level saves it again, with the object still in it
+                m_game.PressKey(Keys.E);
+                SaveAndLeaveTheEditor();
+                int intToysSavedAgain = File.ReadAllLines(strSaved).Count(l => l.StartsWith("[OBJECT]|") && l.Contains("|" + Toy + "|"));
                 Assert.Multiple(
                     () => Assert.Equal(shipped.Next, reloaded.Next),
                     () => Assert.Equal(shipped.Color, reloaded.Color),
                     () => Assert.True(astrSavedObjects.Length == astrShippedObjects.Length + 1,
                         "the saved copy holds " + astrSavedObjects.Length + " [OBJECT] lines, the level " + astrShippedObjects.Length + " plus the new one"),
                     () => Assert.True(reloaded.Toys == 1, "the object placed in the editor is not in the reloaded level"),
+                    () => Assert.True(intToysSavedAgain == 1, "saving the reloaded level again lost the object placed in the editor"),
                     () => Assert.Equal(shipped.Target, reloaded.Target),
                     () => Assert.Equal(shipped.Timer, reloaded.Timer));
             }
