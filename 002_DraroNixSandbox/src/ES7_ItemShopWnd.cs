@@ -357,10 +357,7 @@ namespace DraroNixSandbox
 			LWSoundsystem.PlayMusic("ES7_TheItemShopSong");
 			
 			m_bIsInTrialMode = Guide.IsTrialMode;	
-			if(m_bIsInTrialMode)
-			{
-				UpdateScreenForTrialMode();
-			}
+			UpdateScreenForTrialMode();
 			
 			UpdateGoldText();
 			UpdateCrateIconsForPurchased();

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using DraroNix;
+using DraroNixSandbox;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -19,6 +20,7 @@ namespace Elfsquad7.Tests
         const string Rudolfatron = "?????? - 50 GP";
         const string Santa = "?????? - 100 GP";
         const string Peppamint = "Peppamint Flavabeam - 10 GP";
+        const string Juggler = "The Juggler - 15 GP";
 
         readonly GameFixture m_game;
 
@@ -105,6 +107,18 @@ namespace Elfsquad7.Tests
                 AssertUnlockFileWritten("RudolfatronUnlocked.txt");
                 Assert.True(m_game.Get(() => LWGameplaySession.GlobalDataPool.DoesDataExist("RudolfatronUnlocked")));
                 Assert.Equal("ES7_Rudolphatron", m_game.Get(() => LWPlayer.GetNextAvailableCharactersToPlayAs("EI2_Zoe")));
+
+                // a full-game item: bought, and shown under the crate of bought items, no longer under the trial lock
+                Select(Juggler);
+                SetGold(15);
+                m_game.PressKey(Keys.Enter);
+                Assert.True(m_game.Get(() => LWGameplaySession.IsItemInRoulettePowerupList("ES7_TheJuggler_Icon")));
+                Assert.Equal(0, Gold);
+                Assert.Equal("ES7_Icon_CrateOverlay", m_game.Get(() =>
+                {
+                    LWBasicObject crate = ((LWBasicObject[,])typeof(ES7_ItemShopWnd).GetField("m_auiobjCrateIconGrid", AnyMember).GetValue(LWUIManager.FindWindowByName("ItemShop")))[2, 0];
+                    return crate.IsHidden() ? "hidden" : crate.GetTemplateInternalName();
+                }));
 
                 // a 10 GP item: refused with no Gold, bought with 10, not bought twice
                 Select(Peppamint);
