@@ -203,18 +203,16 @@ namespace Elfsquad7.Tests
                 Assert.False(m_game.Get(() => Play.Scene.ScenePaused));
 
                 // the level again, as a retry loads it: from the saved copy
-                Exception loadError = m_game.Get(() =>
+                var reloaded = m_game.Get(() =>
                 {
-                    try { Play.StartLevel(Level, 2); return null; }
-                    catch (Exception e) { return e; }
+                    try { Play.StartLevel(Level, 2); }
+                    catch (Exception e) { return new { Error = e, Timer = 0, Target = 0, Next = "", Color = Color.Black }; }
+                    return new { Error = (Exception)null, Timer = Play.Scene.GameTimer, Target = Play.Scene.m_intVictoryCondition_TotalGifts, Next = Play.Scene.NextLevel, Color = Play.Scene.BGColor };
                 });
-                Assert.True(loadError == null, "the saved copy (object placed at " + v2Placed + ") does not load: " + loadError);
+                Assert.True(reloaded.Error == null, "the saved copy (object placed at " + v2Placed + ") does not load: " + reloaded.Error);
                 m_game.Frames(1);
-                var reloaded = m_game.Get(() => new
-                {
-                    Timer = Play.Scene.GameTimer, Target = Play.Scene.m_intVictoryCondition_TotalGifts, Next = Play.Scene.NextLevel, Color = Play.Scene.BGColor,
-                    Toys = (int)Play.Layer(LWDefs.GAMEOBJ_LAYER_PICKUP).Concat(Play.Layer(LWDefs.GAMEOBJ_LAYER_ENEMY)).Count(o => o.GetTemplateInternalName() == Toy && (int)o.GetXPos() == (int)v2Placed.X)
-                });
+                int intToysReloaded = m_game.Get(() => Play.Layer(LWDefs.GAMEOBJ_LAYER_PICKUP).Concat(Play.Layer(LWDefs.GAMEOBJ_LAYER_ENEMY))
+                    .Count(o => o.GetTemplateInternalName() == Toy && (int)o.GetXPos() == (int)v2Placed.X));
                 string[] astrSavedObjects = File.ReadAllLines(strSaved).Where(l => l.StartsWith("[OBJECT]|")).ToArray();
 
                 // a second editing session on the reloaded level saves it again, with the object still in it
@@ -226,7 +224,7 @@ namespace Elfsquad7.Tests
                     () => Assert.Equal(shipped.Color, reloaded.Color),
                     () => Assert.True(astrSavedObjects.Length == astrShippedObjects.Length + 1,
                         "the saved copy holds " + astrSavedObjects.Length + " [OBJECT] lines, the level " + astrShippedObjects.Length + " plus the new one"),
-                    () => Assert.True(reloaded.Toys == 1, "the object placed in the editor is not in the reloaded level"),
+                    () => Assert.True(intToysReloaded == 1, "the object placed in the editor is not in the reloaded level"),
                     () => Assert.True(intToysSavedAgain == 1, "saving the reloaded level again lost the object placed in the editor"),
                     () => Assert.Equal(shipped.Target, reloaded.Target),
                     () => Assert.Equal(shipped.Timer, reloaded.Timer));
