@@ -36,12 +36,14 @@ namespace Elfsquad7.Tests
             Scene.LoadScene(strLevel);
         }
 
+        // The players' inputs, then the lead player's index
         public static LWDefs.INPUT_TYPE[] SaveInputs()
         {
-            return Enumerable.Range(0, 4).Select(i => LWGameplaySession.GetPlayer(i).InputType).ToArray();
+            return Enumerable.Range(0, 4).Select(i => LWGameplaySession.GetPlayer(i).InputType)
+                .Concat(new[] { (LWDefs.INPUT_TYPE)LWGameplaySession.LeadPlayerIndex }).ToArray();
         }
 
-        // Back to the main menu through the game's own reset, with the players' inputs as they were
+        // Back to the main menu through the game's own reset, with the players' inputs and lead player as they were
         public static void Leave(LWDefs.INPUT_TYPE[] aInputs)
         {
             Scene.GetType().GetMethod("ResetES7GameData").Invoke(Scene, null);
@@ -50,6 +52,7 @@ namespace Elfsquad7.Tests
                 LWGameplaySession.GetPlayer(i).InputType = aInputs[i];
                 ClearStats(LWGameplaySession.GetPlayer(i));
             }
+            LWGameplaySession.LeadPlayerIndex = (int)aInputs[4];
         }
 
         static void ClearStats(LWPlayer player)
@@ -205,7 +208,14 @@ namespace Elfsquad7.Tests
                 Assert.Equal(0f, m_game.Get(() => LWGameplaySession.GetPlayer(0).GetItemCountFromInventory("Gift")));
                 Assert.True(m_game.Get(() => Play.Scene.GameTimer) > 20, "the retried level has no fresh timer: the level needs [GameTimer]");
 
-                m_game.Do(() => { LWGameplaySession.RemainingContinues = 0; Play.Scene.GameTimer = 20; });
+                // this run's kills and sundials, as the enemies' and sundials' modifiers add them
+                m_game.Do(() =>
+                {
+                    LWGameplaySession.GetPlayer(0).AddToInventory("EnemiesKilled", 2);
+                    LWGameplaySession.GetPlayer(0).AddToInventory("SundialsGrabbed", 1);
+                    LWGameplaySession.RemainingContinues = 0;
+                    Play.Scene.GameTimer = 20;
+                });
                 Assert.True(m_game.WaitUntil(() => LWUIManager.GetActiveWindowName() == "PostGameStatsWnd", 500));
                 Assert.Equal("Main Menu (Game Over)", m_game.Get(() => Play.Text("PostGameStatsWnd", "BBtn")));
 
@@ -213,6 +223,7 @@ namespace Elfsquad7.Tests
                 Assert.Equal("MainMenuWnd", m_game.ActiveWindow);
                 Assert.Equal("ES7_MainMenu_BG", m_game.Get(() => Play.Scene.SceneName));
                 Assert.Equal(2, m_game.Get(() => LWGameplaySession.RemainingContinues));
+                Assert.True(0 == m_game.Get(() => LWGameplaySession.CalcPlayerScore(0)), "the ended run's score stays for the next run's post-game stats");
             }
             finally
             {
