@@ -38,6 +38,12 @@ namespace Elfsquad7.Tests
         {
             m_fixture.WaitForTurn();
             base.Update(gameTime);
+
+            // Software GL here takes ~150 ms to present a frame: draw one frame in eight
+            if (m_fixture.FrameCount % 8 != 0)
+            {
+                SuppressDraw();
+            }
         }
     }
 
