@@ -140,6 +140,16 @@ namespace Elfsquad7.Tests
         const string FirstLevel = "ES7_Level1_1";
         readonly GameFixture m_game;
 
+        // Enter on the post-game stats, again while the window is not yet taking input
+        void ConfirmStats()
+        {
+            for (int i = 0; i < 30 && m_game.ActiveWindow == "PostGameStatsWnd"; i++)
+            {
+                m_game.PressKey(Keys.Enter);
+                if (m_game.ActiveWindow == "PostGameStatsWnd") { m_game.Frames(16); }
+            }
+        }
+
         public GameplayTests(GameFixture game)
         {
             m_game = game;
@@ -200,7 +210,7 @@ namespace Elfsquad7.Tests
                 Assert.Equal("Retry (2)", m_game.Get(() => Play.Text("PostGameStatsWnd", "BBtn")));
                 m_game.Do(() => LWGameplaySession.GetPlayer(0).AddToInventory("Gift", 3));
 
-                m_game.PressKey(Keys.Enter);
+                ConfirmStats();
                 Assert.Equal(1, m_game.Get(() => LWGameplaySession.RemainingContinues));
                 Assert.Equal("MainHUD", m_game.ActiveWindow);
                 Assert.Equal(FirstLevel, m_game.Get(() => Play.Scene.SceneName));
@@ -219,7 +229,7 @@ namespace Elfsquad7.Tests
                 Assert.True(m_game.WaitUntil(() => LWUIManager.GetActiveWindowName() == "PostGameStatsWnd", 500));
                 Assert.Equal("Main Menu (Game Over)", m_game.Get(() => Play.Text("PostGameStatsWnd", "BBtn")));
 
-                m_game.PressKey(Keys.Enter);
+                ConfirmStats();
                 Assert.Equal("MainMenuWnd", m_game.ActiveWindow);
                 Assert.Equal("ES7_MainMenu_BG", m_game.Get(() => Play.Scene.SceneName));
                 Assert.Equal(2, m_game.Get(() => LWGameplaySession.RemainingContinues));
@@ -244,7 +254,7 @@ namespace Elfsquad7.Tests
                 m_game.Do(() => LWGameplaySession.GetPlayer(0).AddToInventory("Gift", intTarget));
                 Assert.True(m_game.WaitUntil(() => LWUIManager.GetActiveWindowName() == "PostGameStatsWnd", 600), "the level was not won");
 
-                m_game.PressKey(Keys.Enter);
+                ConfirmStats();
                 Assert.Equal(strNext, m_game.Get(() => Play.Scene.SceneName));
                 Assert.Equal("MainHUD", m_game.ActiveWindow);
                 Assert.Equal(LWDefs.GAMEPLAY_STATUS.IN_PROGRESS, m_game.Get(() => Play.Status));
@@ -369,7 +379,7 @@ namespace Elfsquad7.Tests
                 Assert.Equal(LWDefs.GAMEPLAY_STATUS.POSTGAME_VICTORY, m_game.Get(() => Play.Status));
 
                 Assert.True(m_game.WaitUntil(() => LWUIManager.GetActiveWindowName() == "PostGameStatsWnd", 600));
-                m_game.PressKey(Keys.Enter);
+                ConfirmStats();
                 Assert.Equal("VictoryWnd", m_game.ActiveWindow);
                 m_game.PressKey(Keys.Enter);
                 Assert.Equal("MainMenuWnd", m_game.ActiveWindow);
