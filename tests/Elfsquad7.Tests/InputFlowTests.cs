@@ -412,15 +412,18 @@ namespace Elfsquad7.Tests
             VirtualPads.Press(m_game, 1, VirtualPads.B);
             AssertWindow("MainMenuWnd");
 
-            // Easy: beat ES7_Level1_4, whose next level is ES7_Level1_5
+            // back on Easy (X twice) into a level, then beat ES7_Level1_4, whose next level is ES7_Level1_5
+            m_game.PressKey(Keys.Enter);
+            AssertWindow("ChooseCharacterScreen");
+            m_game.PressKey(Keys.X);
+            m_game.PressKey(Keys.X);
+            Assert.Equal(0, m_game.Get(() => LWGameplaySession.GetDifficulty()));
+            Assert.True(m_game.Get(() => LWUIManager.FindUIObjectInScreen("ChooseCharacterScreen", "DifficultyLock").IsHidden()));
+            m_game.PressKey(Keys.Enter);
+            m_game.PressKey(Keys.Escape);
+            AssertWindow("MainHUD");
             m_game.Do(() =>
             {
-                while (LWGameplaySession.GetDifficulty() != 0)
-                {
-                    LWGameplaySession.ToggleDifficulty();
-                }
-                Player(0).IsReadyToPlay = true;
-                LWUIManager.SetActiveWindowByName("MainHUD");
                 LWUIManager.MainGameScene.LoadScene("ES7_Level1_4");
                 Player(0).AddToInventory("Gift", LWUIManager.MainGameScene.m_intVictoryCondition_TotalGifts);
             });
