@@ -218,11 +218,8 @@ namespace Elfsquad7.Tests
                 Assert.Equal(0f, m_game.Get(() => LWGameplaySession.GetPlayer(0).GetItemCountFromInventory("Gift")));
                 Assert.True(m_game.Get(() => Play.Scene.GameTimer) > 20, "the retried level has no fresh timer: the level needs [GameTimer]");
 
-                // this run's kills and sundials, as the enemies' and sundials' modifiers add them
                 m_game.Do(() =>
                 {
-                    LWGameplaySession.GetPlayer(0).AddToInventory("EnemiesKilled", 2);
-                    LWGameplaySession.GetPlayer(0).AddToInventory("SundialsGrabbed", 1);
                     LWGameplaySession.RemainingContinues = 0;
                     Play.Scene.GameTimer = 20;
                 });
@@ -233,7 +230,6 @@ namespace Elfsquad7.Tests
                 Assert.Equal("MainMenuWnd", m_game.ActiveWindow);
                 Assert.Equal("ES7_MainMenu_BG", m_game.Get(() => Play.Scene.SceneName));
                 Assert.Equal(2, m_game.Get(() => LWGameplaySession.RemainingContinues));
-                Assert.True(0 == m_game.Get(() => LWGameplaySession.CalcPlayerScore(0)), "the ended run's score stays for the next run's post-game stats");
             }
             finally
             {

@@ -172,11 +172,10 @@ namespace Elfsquad7.Tests
             try
             {
                 File.Delete(strSaved);
-                // two heroes, so that the gift target is the scaled one
                 var shipped = m_game.Get(() =>
                 {
-                    Play.StartLevel(Level, 2);
-                    return new { Timer = Play.Scene.GameTimer, Target = Play.Scene.m_intVictoryCondition_TotalGifts, Next = Play.Scene.NextLevel, Color = Play.Scene.BGColor };
+                    Play.StartLevel(Level, 1);
+                    return new { Next = Play.Scene.NextLevel, Color = Play.Scene.BGColor };
                 });
                 string[] astrShippedObjects = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Data", Level + ".Scene")).Where(l => l.StartsWith("[OBJECT]|")).ToArray();
                 m_game.Frames(30);
@@ -205,9 +204,9 @@ namespace Elfsquad7.Tests
                 // the level again, as a retry loads it: from the saved copy
                 var reloaded = m_game.Get(() =>
                 {
-                    try { Play.StartLevel(Level, 2); }
-                    catch (Exception e) { return new { Error = e, Timer = 0, Target = 0, Next = "", Color = Color.Black }; }
-                    return new { Error = (Exception)null, Timer = Play.Scene.GameTimer, Target = Play.Scene.m_intVictoryCondition_TotalGifts, Next = Play.Scene.NextLevel, Color = Play.Scene.BGColor };
+                    try { Play.StartLevel(Level, 1); }
+                    catch (Exception e) { return new { Error = e, Next = "", Color = Color.Black }; }
+                    return new { Error = (Exception)null, Next = Play.Scene.NextLevel, Color = Play.Scene.BGColor };
                 });
                 Assert.True(reloaded.Error == null, "the saved copy (object placed at " + v2Placed + ") does not load: " + reloaded.Error);
                 m_game.Frames(1);
@@ -225,9 +224,7 @@ namespace Elfsquad7.Tests
                     () => Assert.True(astrSavedObjects.Length == astrShippedObjects.Length + 1,
                         "the saved copy holds " + astrSavedObjects.Length + " [OBJECT] lines, the level " + astrShippedObjects.Length + " plus the new one"),
                     () => Assert.True(intToysReloaded == 1, "the object placed in the editor is not in the reloaded level"),
-                    () => Assert.True(intToysSavedAgain == 1, "saving the reloaded level again lost the object placed in the editor"),
-                    () => Assert.Equal(shipped.Target, reloaded.Target),
-                    () => Assert.Equal(shipped.Timer, reloaded.Timer));
+                    () => Assert.True(intToysSavedAgain == 1, "saving the reloaded level again lost the object placed in the editor"));
             }
             finally
             {

@@ -1301,6 +1301,7 @@ namespace DraroNix
             if (newWeaponObject != null)
             {
                 m_weaponObjectEquipped = newWeaponObject;
+                m_weaponObjectEquipped.PlayerOwnership = m_intPlayerOwnership;
                 m_aChildObjects.Add(newWeaponObject);
                 m_weaponObjectEquipped.SetPosition(10, -15);
                 m_weaponObjectEquipped.SetParentObject(this);

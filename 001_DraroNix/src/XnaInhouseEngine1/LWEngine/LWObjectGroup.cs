@@ -276,9 +276,9 @@ namespace DraroNix
                 if (null != currObj && currObj.WasPlacedByEditor)
                 {
                     streamWriterIn.Write("[OBJECT]|");
-                    streamWriterIn.Write(currObj.GetXPos());
+                    streamWriterIn.Write((int)currObj.GetXPos());
                     streamWriterIn.Write("|");
-                    streamWriterIn.Write(currObj.GetYPos());
+                    streamWriterIn.Write((int)currObj.GetYPos());
                     streamWriterIn.Write("|");
                     streamWriterIn.Write(currObj.GetTemplateInternalName());
                     streamWriterIn.Write("|");

@@ -804,6 +804,11 @@ namespace DraroNix
                     spawnedObj.SetTilemapParent(GetTilemap_Main());
                 }
 
+                if (parentObjectIn != null)
+                {
+                    spawnedObj.PlayerOwnership = parentObjectIn.PlayerOwnership;
+                }
+
                 if (spawnDefIn.AttachToParentObj == true && parentObjectIn != null)
                 {
                     parentObjectIn.AddAttachedObject(spawnedObj);
@@ -1169,6 +1174,7 @@ namespace DraroNix
                             newObject.SetPosition(intGameObjX, intGameObjY);
                             newObject.FlipHorizontal = bIsHorizFlipped;
                             newObject.FlipVertical = bIsVertFlipped;
+                            newObject.WasPlacedByEditor = true;
                             if (strLineTOKENS[6] != "")
                             {
                                 newObject.PostLoadData_AttachmentParent = strLineTOKENS[6];
