@@ -357,10 +357,7 @@ namespace DraroNixSandbox
 			LWSoundsystem.PlayMusic("ES7_TheItemShopSong");
 			
 			m_bIsInTrialMode = Guide.IsTrialMode;	
-			if(m_bIsInTrialMode)
-			{
-				UpdateScreenForTrialMode();
-			}
+			UpdateScreenForTrialMode();
 			
 			UpdateGoldText();
 			UpdateCrateIconsForPurchased();
@@ -429,7 +426,7 @@ namespace DraroNixSandbox
 						
 						if( container != null )
 						{
-							container.CreateFile("RudolfatronUnlocked.txt");
+							container.CreateFile("RudolfatronUnlocked.txt").Dispose();
 							container.Dispose();
 						}
 					}
@@ -445,7 +442,7 @@ namespace DraroNixSandbox
 						
 						if( container != null )
 						{
-							container.CreateFile("SantaUnlocked.txt");
+							container.CreateFile("SantaUnlocked.txt").Dispose();
 							container.Dispose();
 						}
 					}
