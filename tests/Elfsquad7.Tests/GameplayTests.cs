@@ -95,8 +95,6 @@ namespace Elfsquad7.Tests
             return obj == null ? null : obj.Text;
         }
 
-        public static float Gifts() { return LWGameplaySession.CalcTotalPlayerItemInInventoryCount("Gift"); }
-
         // A template from the game's data whose AI ruleset chases players, preferring the enemies the game drops
         public static LWObjectTemplate ChasingEnemyTemplate()
         {

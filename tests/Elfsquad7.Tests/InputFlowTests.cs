@@ -25,10 +25,7 @@ namespace Elfsquad7.Tests
             return objectIn.GetType().GetField(strName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(objectIn);
         }
 
-        static LWGameObject Hero(int i)
-        {
-            return ((LWGameObject[])Field(LWUIManager.MainGameScene, "m_aHeroGameObjs"))[i];
-        }
+        static LWGameObject Hero(int i) { return Play.Hero(i); }
 
         static LWPlayer Player(int i) { return LWGameplaySession.GetPlayer(i); }
 
