@@ -1309,18 +1309,26 @@ namespace DraroNixSandbox
             LWGameplaySession.GetPlayer(0).IsReadyToPlay = false;
             LWGameplaySession.GetPlayer(0).SetInventory("Gift", 0);
             LWGameplaySession.GetPlayer(0).SetInventory("TotalGifts", 0);
+            LWGameplaySession.GetPlayer(0).SetInventory("EnemiesKilled", 0);
+            LWGameplaySession.GetPlayer(0).SetInventory("SundialsGrabbed", 0);
             LWGameplaySession.GetPlayer(0).SetMainItem("");
             LWGameplaySession.GetPlayer(1).IsReadyToPlay = false;
             LWGameplaySession.GetPlayer(1).SetInventory("Gift", 0);
             LWGameplaySession.GetPlayer(1).SetInventory("TotalGifts", 0);
+            LWGameplaySession.GetPlayer(1).SetInventory("EnemiesKilled", 0);
+            LWGameplaySession.GetPlayer(1).SetInventory("SundialsGrabbed", 0);
             LWGameplaySession.GetPlayer(1).SetMainItem("");
             LWGameplaySession.GetPlayer(2).IsReadyToPlay = false;
             LWGameplaySession.GetPlayer(2).SetInventory("Gift", 0);
             LWGameplaySession.GetPlayer(2).SetInventory("TotalGifts", 0);
+            LWGameplaySession.GetPlayer(2).SetInventory("EnemiesKilled", 0);
+            LWGameplaySession.GetPlayer(2).SetInventory("SundialsGrabbed", 0);
             LWGameplaySession.GetPlayer(2).SetMainItem("");
             LWGameplaySession.GetPlayer(3).IsReadyToPlay = false;
             LWGameplaySession.GetPlayer(3).SetInventory("Gift", 0);
             LWGameplaySession.GetPlayer(3).SetInventory("TotalGifts", 0);
+            LWGameplaySession.GetPlayer(3).SetInventory("EnemiesKilled", 0);
+            LWGameplaySession.GetPlayer(3).SetInventory("SundialsGrabbed", 0);
             LWGameplaySession.GetPlayer(3).SetMainItem("");
 
             for (int i = 0; i < 4; i++)
