@@ -39,11 +39,11 @@ namespace DraroNixSandbox
 
             for (int i = 0; i < 4; i++)
             {
-                if (LWInputHandler.WasButtonPressed((PlayerIndex)i, Buttons.B))
+                if (LWInputHandler.WasButtonPressed((PlayerIndex)i, Buttons.B) || (i == 0 && LWInputHandler.WasKeyPressed(Keys.Escape)))
                 {
                     LWUIManager.SetActiveWindowByName("TitleScreen");
                 }
-                else if (LWInputHandler.WasButtonPressed((PlayerIndex)i, Buttons.A))
+                else if (LWInputHandler.WasButtonPressed((PlayerIndex)i, Buttons.A) || (i == 0 && LWInputHandler.WasKeyPressed(Keys.Enter)))
                 {
                     if (Guide.IsVisible == false)
                     {

@@ -251,6 +251,8 @@ namespace Elfsquad7.Tests
             m_game.Do(() =>
             {
                 Player(0).AddToInventory("Gift", 3);
+                Player(0).AddToInventory("EnemiesKilled", 2);
+                Player(0).AddToInventory("SundialsGrabbed", 1);
                 LWGameplaySession.RemainingContinues = 1;
             });
             VirtualPads.Press(m_game, 1, VirtualPads.Start);
@@ -259,10 +261,13 @@ namespace Elfsquad7.Tests
             Assert.Equal("ES7_MainMenu_BG", m_game.Get(() => LWUIManager.MainGameScene.SceneName));
             Assert.False(m_game.Get(() => Player(0).IsReadyToPlay));
             Assert.Equal(0, m_game.Get(() => Player(0).GetItemCountFromInventory("Gift")));
+            Assert.Equal(0, m_game.Get(() => Player(0).GetItemCountFromInventory("EnemiesKilled")));
+            Assert.Equal(0, m_game.Get(() => Player(0).GetItemCountFromInventory("SundialsGrabbed")));
             Assert.Equal(2, m_game.Get(() => LWGameplaySession.RemainingContinues));
         }
 
-        // Tutorial from the main menu: Left/Right turn its six pages round, the lead pad's B returns to the main menu
+        // Tutorial from the main menu: Left/Right turn its six pages round, the lead pad's B returns to the main menu,
+        // and so does Escape for a keyboard player
         [Fact]
         public void TutorialTurnsItsSixPagesAndBReturns()
         {
@@ -285,6 +290,12 @@ namespace Elfsquad7.Tests
             Assert.Equal((intFirst + 5) % 6, page());
 
             VirtualPads.Press(m_game, 1, VirtualPads.B);
+            AssertWindow("MainMenuWnd");
+
+            SelectWithKeys("MainMenuWnd", o => o.InternalName == "TutorialG");
+            m_game.PressKey(Keys.Enter);
+            AssertWindow("TutorialWnd");
+            m_game.PressKey(Keys.Escape);
             AssertWindow("MainMenuWnd");
         }
 
@@ -382,8 +393,8 @@ namespace Elfsquad7.Tests
             Assert.Equal("MainMenuWnd", m_game.ActiveWindow);
         }
 
-        // Trial mode: the character screen on Medium goes to TrialWnd, where A with no gamer signed in shows
-        // "Must Sign In!" and B leaves; on Easy the run stops after ES7_Level1_4 with TrialWnd
+        // Trial mode: the character screen on Medium goes to TrialWnd, where A (or Enter) with no gamer signed in shows
+        // "Must Sign In!" and B (or Escape) leaves; on Easy the run stops after ES7_Level1_4 with TrialWnd
         [Fact]
         public void TrialModeGatesMediumAndTheLevelsAfterLevel1_4()
         {
@@ -405,6 +416,8 @@ namespace Elfsquad7.Tests
             int intBefore = signInMessages();
             VirtualPads.Press(m_game, 1, VirtualPads.A);
             Assert.Equal(intBefore + 1, signInMessages());
+            m_game.PressKey(Keys.Enter);
+            Assert.Equal(intBefore + 2, signInMessages());
             Assert.Equal("TrialWnd", m_game.ActiveWindow);
             VirtualPads.Press(m_game, 1, VirtualPads.B);
             AssertWindow("MainMenuWnd");
@@ -429,7 +442,7 @@ namespace Elfsquad7.Tests
             m_game.PressKey(Keys.Enter);
             AssertWindow("TrialWnd");
             Assert.Equal("ES7_Level1_4", m_game.Get(() => LWUIManager.MainGameScene.SceneName));
-            VirtualPads.Press(m_game, 1, VirtualPads.B);
+            m_game.PressKey(Keys.Escape);
             AssertWindow("MainMenuWnd");
         }
     }

@@ -87,7 +87,8 @@ namespace DraroNixSandbox
                 m_uiobjPages[m_intCurrentPage].ApplyAnimationEffect_BounceBack(-2, 0);
             }
 
-            if (LWInputHandler.WasButtonPressed((PlayerIndex)LWGameplaySession.LeadPlayerIndex, Buttons.B))
+            if (LWInputHandler.WasButtonPressed((PlayerIndex)LWGameplaySession.LeadPlayerIndex, Buttons.B) ||
+                LWInputHandler.WasKeyPressed(Keys.Escape))
             {
                 LWUIManager.SetActiveWindowByName("MainMenuWnd");
             }
