@@ -27,6 +27,9 @@ namespace Elfsquad7.Tests
 
         static LWGameObject Hero(int i) { return Play.Hero(i); }
 
+        // The music cue LWSoundsystem is playing
+        static string CurrentMusic() { return (string)typeof(LWSoundsystem).GetField("m_strCurMusic", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null); }
+
         static LWPlayer Player(int i) { return LWGameplaySession.GetPlayer(i); }
 
         static LWUIObject Selected(string strWindow)
@@ -320,9 +323,12 @@ namespace Elfsquad7.Tests
             Assert.Equal("Music - ON", m_game.Get(() => Selected("OptionsWnd").Text));
 
             SelectWithKeys("OptionsWnd", o => o.Text.StartsWith("SoundFX"));
+            string strMusic = m_game.Get(CurrentMusic);
             m_game.PressKey(Keys.Enter);
             Assert.False(m_game.Get(() => LWSoundsystem.SoundFXEnabled));
             Assert.Equal("SoundFX - OFF", m_game.Get(() => Selected("OptionsWnd").Text));
+            Assert.Equal("ES7_TheSetupScreenSong", strMusic);
+            Assert.Equal(strMusic, m_game.Get(CurrentMusic));
             m_game.PressKey(Keys.Enter);
             Assert.True(m_game.Get(() => LWSoundsystem.SoundFXEnabled));
 

@@ -223,12 +223,10 @@ namespace DraroNixSandbox
                     if (bLastState == true)
                     {
                         m_uiobjSoundFXBtn.Text = "SoundFX - ON";
-                        LWSoundsystem.PlayMusic("ES7_TheSetupScreenSong");
                     }
                     else
                     {
                         m_uiobjSoundFXBtn.Text = "SoundFX - OFF";
-                        LWSoundsystem.StopMusic();
                     }
                 }
                 else if (m_uiobjSelected == m_uiobjPlayerHUDsBtn)

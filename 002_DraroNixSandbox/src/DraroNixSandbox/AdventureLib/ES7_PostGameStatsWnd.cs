@@ -141,6 +141,7 @@ namespace DraroNixSandbox
                     LWGameplaySession.GetPlayer(3).TransferAllInventory("SundialsGrabbed", "TotalSundialsGrabbed", true);
 
                     LoadScene("ES7_Level1_1"); // We want the beginning of the game!
+                    return;
                 }
 
                 // If this was a "failure" scene, then we need to do something different:

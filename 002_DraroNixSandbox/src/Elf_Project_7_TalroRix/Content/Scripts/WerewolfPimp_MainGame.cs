@@ -273,7 +273,7 @@ namespace DraroNixSandbox
                     }
 
                     // Write tilemap to file
-                    using (StreamWriter streamwrite = new StreamWriter(container.OpenFile(filename, FileMode.OpenOrCreate)))
+                    using (StreamWriter streamwrite = new StreamWriter(container.OpenFile(filename, FileMode.Create)))
                     {
                         m_mapTilemaps[LWDefs.TILEMAP_LAYER_MAIN].WriteToFile(streamwrite);
                     }
