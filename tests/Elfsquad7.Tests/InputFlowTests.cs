@@ -133,6 +133,18 @@ namespace Elfsquad7.Tests
             float fStartY = m_game.Get(() => Hero(0).GetYPos());
             m_game.PressKey(Keys.Up);
             Assert.True(m_game.Get(() => Hero(0).GetYPos()) < fStartY);
+
+            // past the camera's view to the right, the hero is held 90 px inside it (EI2_MainGame's right offset -90),
+            // as his update clamps him to the movement bounds taken from the camera
+            var held = m_game.Get(() =>
+            {
+                LWCamera2D camera = LWUIManager.MainGameScene.GetMainCamera();
+                Hero(0).SetPosition(camera.ViewportLeft + camera.ViewportWidth + 200, Hero(0).GetYPos());
+                typeof(LWGameObject).GetMethod("UpdateMovementBoundsFromCamera", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Hero(0), null);
+                Hero(0).CheckMovementBounds();
+                return new { X = Hero(0).GetXPos(), ViewRight = camera.ViewportLeft + camera.ViewportWidth };
+            });
+            Assert.Equal(held.ViewRight - 90, held.X);
         }
 
         // Four pads: pad 3's Start on the title screen makes player 3 the lead; on the character screen the lead's B from

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using DraroNix;
 using DraroNix.AI;
 using Microsoft.Xna.Framework;
@@ -190,6 +191,74 @@ namespace Elfsquad7.Tests
             {
                 m_game.Do(() => Play.Leave(aInputs));
             }
+        }
+
+        // A line's y at its own first point and along a level line; a float read under a tag never stored is 0, as the
+        // int and string getters give; a spawn def written as the editor saves tiles and read back keeps its sound
+        // effect and its attach flag
+        [Fact]
+        public void LinesDataPoolsAndWrittenSpawnDefsGiveBackTheirValues()
+        {
+            Assert.Equal(240f, new LWLine(144, 240, 192, 192).CalcYAtX(144));
+            Assert.Equal(100f, new LWLine(0, 100, 50, 100).CalcYAtX(20));
+            Assert.Equal(0f, new LWDataPool().GetDataAsFloat("[GT_NeverStored]"));
+
+            LWSpawnDef spawnDef = new LWSpawnDef("");
+            using (StreamReader reader = new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes("[ObjTemplate]|GT_Walker\n[SoundFX]|Audio/GT_Boom\n[AttachToParentObj]\n[ENDSPAWNDEF]\n"))))
+            {
+                spawnDef.ParseFromStream(reader);
+            }
+            MemoryStream written = new MemoryStream();
+            using (StreamWriter writer = new StreamWriter(written)) { spawnDef.WriteToFile(writer); }
+            LWSpawnDef reread = new LWSpawnDef("");
+            using (StreamReader reader = new StreamReader(new MemoryStream(written.ToArray()))) { reread.ParseFromStream(reader); }
+            Assert.Equal("GT_Walker", reread.SpawnObjTemplate);
+            Assert.Equal("Audio/GT_Boom", reread.SoundFX);
+            Assert.True(reread.AttachToParentObj);
+        }
+
+        // In a bare scene: a weapon whose object template is missing fires from its holder; a rule applied with no hit
+        // object runs its nested modifiers on the object itself and skips the hit object's; a slope tile (SE) blocks
+        // from below; a hero on the last pixel row above a slope tile stays there; the editor's tile-pack list holds
+        // the game's tile packs and not the templates' sprite packs
+        [Fact]
+        public void WeaponsNestedRulesSlopesAndTilePacksInABareScene()
+        {
+            LoadTestData();
+            var scene = m_game.Get(() =>
+            {
+                ProbeScene probe = new ProbeScene(m_game.Game);
+                LWTilemap main = probe.Tilemap(LWDefs.TILEMAP_LAYER_MAIN);
+                LWGameObject holder = (LWGameObject)probe.CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("GT_Walker"), false);
+                holder.SetPosition(300, 400);
+                holder.SetWeaponByName("GT_BareGun");
+                bool bFired = holder.OnFireWeapon();
+                LWBasicObject shot = probe.Group(LWDefs.GAMEOBJ_LAYER_ENEMY).GetObjectAtIndex(0);
+
+                LWGameObject nester = (LWGameObject)probe.CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("GT_Nester"), false);
+                nester.ApplyObjectRule(LWDefs.OBJRULE_ON_ATTACHMENT_COUNTDOWN_EXPIRES, null);
+
+                main.CreateNewTilemapObject("", LWObjectTemplateLibrary.FindTemplate("GT_SlopeSE"), 3, 5);
+                LWSidescrollerObject hero = new LWSidescrollerObject(probe, "GT_Hero", null);
+                hero.SetTilemapParent(main);
+                hero.SetHitCheckTilemapParent(true);
+                hero.SetPosition(3 * 48 + 10, 5 * 48 - 1);
+                hero.GetPostion();
+                hero.UpdateCollisionDetection();
+
+                return new
+                {
+                    bFired, Shot = new Vector2(shot.GetXPos(), shot.GetYPos()), Nested = nester.GetYVelocity(),
+                    Blocked = main.IsTileBlocked_Bottom(3, 5), HeroY = hero.GetYPos(),
+                    Packs = Enumerable.Range(0, LWSpritePackLibrary.GetTileSpritePackCount()).Select(i => LWSpritePackLibrary.FindTileSpritePackByIndex(i).GetInternalName()).ToArray()
+                };
+            });
+            Assert.True(scene.bFired);
+            Assert.Equal(new Vector2(300, 320), scene.Shot);
+            Assert.Equal(-7f, scene.Nested);
+            Assert.True(scene.Blocked);
+            Assert.Equal(5 * 48 - 1, scene.HeroY);
+            Assert.Equal(new[] { "HeliGame_Tile_Road_01", "HeliGame_Tile_Road_02", "HeliGame_Tile_RoadToGrass_01", "HeliGame_Tile_Grass_01" }, scene.Packs);
         }
 
         // Direction names as data spell them; anything else is COUNT

@@ -184,6 +184,22 @@ namespace Elfsquad7.Tests
                 Assert.True(m_game.Get(() => Play.Scene.IsEditorEnabled()), "E did not enter the editor");
                 Assert.True(m_game.Get(() => Play.Scene.ScenePaused));
 
+                // Ctrl+Shift+H shows or hides the other tile layers once per press, however long it is held
+                Func<bool> hideOtherLayers = () => (bool)typeof(LWGameScene).GetField("m_bEditor_HideOtherLayers", AnyMember).GetValue(Play.Scene);
+                bool bHidden = m_game.Get(hideOtherLayers);
+                m_game.KeyDown(Keys.LeftControl);
+                m_game.KeyDown(Keys.LeftShift);
+                m_game.Frames(1);
+                m_game.KeyDown(Keys.H);
+                Assert.True(m_game.WaitUntil(() => hideOtherLayers() != bHidden, 5), "Ctrl+Shift+H did not toggle the other layers");
+                m_game.Frames(1);
+                bool bHeld = m_game.Get(hideOtherLayers);
+                m_game.KeyUp(Keys.H);
+                m_game.KeyUp(Keys.LeftShift);
+                m_game.KeyUp(Keys.LeftControl);
+                m_game.Frames(1);
+                Assert.True(bHeld != bHidden, "holding Ctrl+Shift+H toggled the other layers again");
+
                 // an object dropped as the editor's left click drops it (LWGameScene.HandleEditorInput): at the editor nub,
                 // which follows the mouse and the camera
                 Vector2 v2Placed = m_game.Get(() =>

@@ -543,7 +543,7 @@ namespace DraroNix
                         {
                             ApplyModifier(nestedModDef, objectIn);
                         }
-                        else
+                        else if (objectIn != null)
                         {
                             objectIn.ApplyModifier(nestedModDef, this);
                         }
@@ -552,7 +552,7 @@ namespace DraroNix
                     {
                         if (nestedModDef.ApplyToHitObject)
                         {
-                            objectIn.ApplyModifier(nestedModDef, this);
+                            if (objectIn != null) { objectIn.ApplyModifier(nestedModDef, this); }
                         }
                         else
                         {
@@ -652,8 +652,8 @@ namespace DraroNix
 
             m_rectMovementBounds.X = mainCamera.ViewportLeft + m_rectMovementBoundsFromViewportOffsets.Left;
             m_rectMovementBounds.Y = mainCamera.ViewportTop + m_rectMovementBoundsFromViewportOffsets.Top;
-            m_rectMovementBounds.Width = mainCamera.ViewportWidth + m_rectMovementBoundsFromViewportOffsets.Right;
-            m_rectMovementBounds.Height = mainCamera.ViewportHeight + m_rectMovementBoundsFromViewportOffsets.Bottom;
+            m_rectMovementBounds.Width = mainCamera.ViewportWidth + m_rectMovementBoundsFromViewportOffsets.Width;
+            m_rectMovementBounds.Height = mainCamera.ViewportHeight + m_rectMovementBoundsFromViewportOffsets.Height;
         }
 
         public void CheckMovementBounds()
@@ -1328,6 +1328,7 @@ namespace DraroNix
 
             if (m_weaponDefEquipped.GetSpawnDefCount_OnFire() > 0)
             {
+                LWBasicObject spawnSourceObj = (m_weaponObjectEquipped != null) ? m_weaponObjectEquipped : this;
                 int intSpawnDefCount = m_weaponDefEquipped.GetSpawnDefCount_OnFire();
                 for (int i = 0; i < intSpawnDefCount; i++)
                 {
@@ -1340,7 +1341,7 @@ namespace DraroNix
                         }
                         else
                         {
-                            m_sceneParent.CreateObjectsFromSpawnDef(spawnDef, (int)m_weaponObjectEquipped.GetXPos(), (int)m_weaponObjectEquipped.GetYPos() - 80, m_tilemapParent, m_weaponObjectEquipped);
+                            m_sceneParent.CreateObjectsFromSpawnDef(spawnDef, (int)spawnSourceObj.GetXPos(), (int)spawnSourceObj.GetYPos() - 80, m_tilemapParent, spawnSourceObj);
                         }
                     }
                 }

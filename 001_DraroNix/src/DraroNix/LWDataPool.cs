@@ -48,7 +48,13 @@ namespace DraroNix
             if( strTagIn == null )
                 return 0.0f;
 
-            return Single.Parse( m_mapData[strTagIn], CultureInfo.InvariantCulture );
+            string strData;
+            if( m_mapData.TryGetValue( strTagIn, out strData ) )
+            {
+                return Single.Parse( strData, CultureInfo.InvariantCulture );
+            }
+
+            return 0.0f;
         }
 
         public int GetDataAsInt( string strTagIn )

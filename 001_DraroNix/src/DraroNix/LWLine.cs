@@ -35,7 +35,7 @@ namespace DraroNix
 
             float f1 = (fXIn - m_v2PointA.X) * (m_v2PointB.Y - m_v2PointA.Y);
             float f2 = m_v2PointB.X - m_v2PointA.X;
-            if( f1 == 0.0f || f2 == 0.0f )
+            if( f2 == 0.0f )
             {
                 return 0.0f;
             }

@@ -228,6 +228,17 @@ namespace DraroNix
 	            streamWriterIn.Write("[LifetimeMin]|");
                 streamWriterIn.WriteLine(m_intLifetimeMin);
             }
+
+            if (m_strSoundFX != null && m_strSoundFX != "")
+            {
+                streamWriterIn.Write("[SoundFX]|");
+                streamWriterIn.WriteLine(m_strSoundFX);
+            }
+
+            if (m_bAttachToParentObj)
+            {
+                streamWriterIn.WriteLine("[AttachToParentObj]");
+            }
             
             streamWriterIn.WriteLine("[ENDSPAWNDEF]");
         }

@@ -9,6 +9,7 @@ namespace DraroNix
         public static void Init()
         {
             m_mapSpritePacks = new Dictionary<string, LWSpritePack>();
+            m_aTileSpritePackNames = new List<String>();
         }
 
 
@@ -57,22 +58,23 @@ namespace DraroNix
             newTemplate.SetSpriteSheetFilename(strSpriteSheetFilenameIn);
 
             m_mapSpritePacks[strNewInternalNameIn] = newTemplate;
+            m_aTileSpritePackNames.Add(strNewInternalNameIn);
             return newTemplate;
         }
 
         public static int GetTileSpritePackCount()
         {
-            return m_mapSpritePacks.Count();
+            return m_aTileSpritePackNames.Count();
         }
 
         public static LWSpritePack FindTileSpritePackByIndex(int intIndexIn)
         {
-            if (intIndexIn >= m_mapSpritePacks.Count())
+            if (intIndexIn >= m_aTileSpritePackNames.Count())
             {
                 return null;
             }
 
-            return m_mapSpritePacks[m_mapSpritePacks.Keys.ElementAt(intIndexIn)];
+            return m_mapSpritePacks[m_aTileSpritePackNames[intIndexIn]];
         }
 
         public static LWSpritePack FindTileSpritePackByName(string strNameIn)
@@ -96,5 +98,6 @@ namespace DraroNix
         }
 
         static Dictionary<String, LWSpritePack> m_mapSpritePacks;
+        static List<String> m_aTileSpritePackNames;
     }
 }

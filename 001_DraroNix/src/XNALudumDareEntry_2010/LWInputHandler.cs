@@ -164,7 +164,7 @@ namespace DraroNix
                 }
             }
 
-            return (IsKeyDown(keyIn));
+            return (WasKeyPressed(keyIn));
         }
 
         static public bool IsKeyDown(Keys keyIn)

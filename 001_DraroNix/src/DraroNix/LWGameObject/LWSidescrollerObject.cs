@@ -383,7 +383,7 @@ namespace DraroNix
                         }
                         else if (tileObject.GetTileType() >= (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NE && tileObject.GetTileType() <= (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NW)
                         {
-                            bDiagonalHitX = OnCollision_Default_Diagonal(m_tilemapParent.GetTileRectAtPosition((int)(m_v3Position.X), (int)(m_v3BasePosition.Y) - 1), tileObject.GetTileType());
+                            bDiagonalHitX = OnCollision_Default_Diagonal(m_tilemapParent.GetTileRectAtPosition((int)(m_v3Position.X), (int)(m_v3Position.Y) + 1), tileObject.GetTileType());
                             if (bDiagonalHitX == true && this.GetCurrentAnimation() != "Jumping")
                             {
                                 SetTileATop(tileObject);

@@ -175,8 +175,7 @@ namespace DraroNix
                 {
                     if ( m_aTilemap[x, y] != null )
                     {
-                        LWEngine.ReturnTilemapObjectToPool( m_aTilemap[x, y] );
-                        m_aTilemap[x, y] = null;
+                        ClearTile( x, y );
                     }
                     
                     m_aintTilemapZoneMap[x, y] = LWDefs.INVALID_DATA;
@@ -457,7 +456,7 @@ namespace DraroNix
 
             if ( m_aTilemap[intTileXIn, intTileYIn].GetTileType() == 1 ||
                  m_aTilemap[intTileXIn, intTileYIn].GetTileType() == 4 ||
-                 m_aTilemap[intTileXIn, intTileYIn].GetTileType() == 4 )
+                 m_aTilemap[intTileXIn, intTileYIn].GetTileType() == 3 )
             {
                 return true;
             }
