@@ -333,7 +333,7 @@ namespace DraroNix
 
         public override void ApplyModifier(LWModifierDef modIn, LWBasicObject objectIn)
         {
-            LWPlayer player1 = LWGameplaySession.GetPlayer(PlayerOwnership);
+            LWPlayer player = LWGameplaySession.GetPlayer(PlayerOwnership);
             if (modIn.DoesDataExist("[Likelihood]"))
             {
                 float fLikelihood = float.Parse(modIn.GetData("[Likelihood]"), System.Globalization.CultureInfo.InvariantCulture);
@@ -361,14 +361,14 @@ namespace DraroNix
                     StartAttachmentCountdown(Convert.ToInt32(strCount));
                 }
             }
-            else if (player1 != null && modIn.Action == LWDefs.MODIFIER_ADD_TO_PLAYER_INVENTORY)
+            else if (player != null && modIn.Action == LWDefs.MODIFIER_ADD_TO_PLAYER_INVENTORY)
             {
                 float fChange = modIn.NumericValue;
-                if (modIn.StringValue == "Gift" && player1 != null && player1.MainItem == "ES7_Icon_HalfPie")
+                if (modIn.StringValue == "Gift" && player != null && player.MainItem == "ES7_Icon_HalfPie")
                 {
                     fChange *= 1.57f;
                 }
-                player1.AddToInventory(modIn.StringValue, fChange);
+                player.AddToInventory(modIn.StringValue, fChange);
             }
             else if (modIn.Action == "ADD_TO_GLOBAL_DATA")
             {
@@ -398,9 +398,9 @@ namespace DraroNix
                     }
                 }
             }
-            else if (player1 != null && modIn.Action == "ADVANCE_PLAYER_COMBO")
+            else if (player != null && modIn.Action == "ADVANCE_PLAYER_COMBO")
             {
-                player1.AdvanceCombo(modIn.StringValue);
+                player.AdvanceCombo(modIn.StringValue);
             }
             else if (modIn.Action == LWDefs.MODIFIER_UNATTACH)
             {
@@ -431,9 +431,9 @@ namespace DraroNix
             {
                 SetWeaponByName(modIn.StringValue);
             }
-            else if (player1 != null && modIn.Action == "SET_PLAYER_MAIN_ITEM")
+            else if (player != null && modIn.Action == "SET_PLAYER_MAIN_ITEM")
             {
-                player1.SetMainItem(modIn.StringValue);
+                player.SetMainItem(modIn.StringValue);
             }
             else if (modIn.Action == "SET_PLAYER_INVINCIBLE")
             {
@@ -562,14 +562,14 @@ namespace DraroNix
                 }
             }
 
-            if(player1 != null)
+            if(player != null)
             {
                 if(modIn.DoesDataExist("[ES7_KnockGiftsOutOfInventory]") == true)
                 {
-                    float fGiftCount = player1.GetItemCountFromInventory("Gift");
+                    float fGiftCount = player.GetItemCountFromInventory("Gift");
                     if(fGiftCount > 0.0f)
                     {
-                        player1.AddToInventory("Gift", -1.0f);
+                        player.AddToInventory("Gift", -1.0f);
                         m_sceneParent.AddParticleToFromTemplate(LWDefs.TILEMAP_LAYER_FG, new LWSpawnDef("EI2_Gift_Ghost"), (int)GetXPos(), (int)GetYPos());
                     }
 
@@ -708,13 +708,13 @@ namespace DraroNix
 
         public int CalcYPosAsPercentageInRelationToMovementBounds()
         {
-            float fBoundsXPos1 = m_rectMovementBounds.Top;
-            float fBoundsXPos2 = m_rectMovementBounds.Bottom;
-            float fCurXPos = (int)GetYPos();
+            float fBoundsYPos1 = m_rectMovementBounds.Top;
+            float fBoundsYPos2 = m_rectMovementBounds.Bottom;
+            float fCurYPos = (int)GetYPos();
 
-            if (fBoundsXPos1 == fBoundsXPos2) { return 0; };
+            if (fBoundsYPos1 == fBoundsYPos2) { return 0; };
 
-            float fPercentage = ((fCurXPos - fBoundsXPos1) / (fBoundsXPos2 - fBoundsXPos1)) * 100.0f;
+            float fPercentage = ((fCurYPos - fBoundsYPos1) / (fBoundsYPos2 - fBoundsYPos1)) * 100.0f;
             return (int)fPercentage;
         }
 

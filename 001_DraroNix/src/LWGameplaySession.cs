@@ -227,18 +227,18 @@ namespace DraroNix
         
         public static int CalcPlayerRank(int intPlayerIndexIn)
         {
-            int intPlayerCount = 1;
+            int intRank = 1;
             int intPlayerScore = CalcPlayerScore(intPlayerIndexIn);
 
             for (int i = 0; i < 4; i++)
             {
                 if (GetPlayer(i) != null && GetPlayer(i).IsReadyToPlay && CalcPlayerScore(i) > intPlayerScore)
                 {
-                    intPlayerCount++;
+                    intRank++;
                 }
             }
 
-            return intPlayerCount;
+            return intRank;
         }
 
         public static void IncrementNextPlayerID()

@@ -324,10 +324,10 @@ namespace DraroNix
             }
 
             //calc the time since the last button press on the player index and given button
-            double dSinceLastButtonToss = gameTimeIn.TotalGameTime.TotalMilliseconds - mapToUse[buttonIn];
+            double dSinceLastButtonPress = gameTimeIn.TotalGameTime.TotalMilliseconds - mapToUse[buttonIn];
 
             //since that time was within a 150 milisecond window
-            if (dSinceLastButtonToss < 150)
+            if (dSinceLastButtonPress < 150)
             {
                 //then it's still a double click
                 return (true);
@@ -351,10 +351,10 @@ namespace DraroNix
             }
 
             //calc the time since the last press of the given key
-            double dSinceLastButtonToss = gameTimeIn.TotalGameTime.TotalMilliseconds - m_mapTimeSinceLastKeyPress[keyIn];
+            double dSinceLastKeyPress = gameTimeIn.TotalGameTime.TotalMilliseconds - m_mapTimeSinceLastKeyPress[keyIn];
 
             //since that time was within a 150 milisecond window
-            if (dSinceLastButtonToss < 150)
+            if (dSinceLastKeyPress < 150)
             {
                 //then it's still a double click
                 return (true);

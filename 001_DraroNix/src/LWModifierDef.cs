@@ -150,49 +150,49 @@ namespace DraroNix
                 if (curLine != "")
                 {
                     //separate the key and the value...
-                    string[] spliteedTag = curLine.Split('|');
+                    string[] strSplitUp = curLine.Split('|');
 
                     //if key was not found in our recognized tags
-                    if (m_mapDataTags.ContainsKey(spliteedTag[0]) == false)
+                    if (m_mapDataTags.ContainsKey(strSplitUp[0]) == false)
                     {
                        
                         //if there was no data associated with the tag
-                        if (spliteedTag.Count() == 1)
+                        if (strSplitUp.Count() == 1)
                         {
                             //store the tag regardless
-                            AddData(spliteedTag[0], "");
+                            AddData(strSplitUp[0], "");
                         }
                         else
                         {
                             //otherwise add it as a new section
-                            AddData(spliteedTag[0], spliteedTag[1]);
+                            AddData(strSplitUp[0], strSplitUp[1]);
                         }
 
                             continue;
                     }
 
                     //determine which tag it is
-                    var data_tag = m_mapDataTags[spliteedTag[0]];
-                    switch (data_tag)
+                    var dataTag = m_mapDataTags[strSplitUp[0]];
+                    switch (dataTag)
                     {
                         //DATATAG_ID_ACTION
                         case DATATAGS.DATATAG_ID_ACTION:
-                            m_strAction = spliteedTag[1];
+                            m_strAction = strSplitUp[1];
                             break;
 
                         //DATATAG_ID_NUMERICVALUE 
                         case DATATAGS.DATATAG_ID_NUMERICVALUE:
-                            m_intNumericValue = Convert.ToInt32(spliteedTag[1]);
+                            m_intNumericValue = Convert.ToInt32(strSplitUp[1]);
                             break;
 
                         //DATATAG_ID_STRINGVALUE
                         case DATATAGS.DATATAG_ID_STRINGVALUE:
-                            m_strStringValue = spliteedTag[1];
+                            m_strStringValue = strSplitUp[1];
                             break;
 
                         //DATATAG_ID_APPLYTOHITOBJECT
                         case DATATAGS.DATATAG_ID_APPLYTOHITOBJECT:
-                            m_bApplyToHitObject = Convert.ToBoolean(spliteedTag[1]);
+                            m_bApplyToHitObject = Convert.ToBoolean(strSplitUp[1]);
                             break;
 
                         //DATATAG_ID_SPAWNDEF

@@ -142,17 +142,17 @@ namespace DraroNix
             LWBasicObject objClosestHit = null;
             int intClosestDist = LWDefs.INVALID_DATA;
 
-            bool bAimedOnly = ruleDataIn.DoesDataExist("[TargetMustBeStopped]");
+            bool bTargetMustBeStopped = ruleDataIn.DoesDataExist("[TargetMustBeStopped]");
 
-            bool bTargetMustBeMoving = ruleDataIn.DoesDataExist("[TargetMustBeOnATile]");
+            bool bTargetMustBeOnATile = ruleDataIn.DoesDataExist("[TargetMustBeOnATile]");
 
             foreach (KeyValuePair<int, LWBasicObject> keyValue in m_mapObjects)
             {
                 if (keyValue.Value != null)
                 {
-                    if (bAimedOnly == false || keyValue.Value.IsMoving() == false)
+                    if (bTargetMustBeStopped == false || keyValue.Value.IsMoving() == false)
                     {
-                        if (bTargetMustBeMoving == true)
+                        if (bTargetMustBeOnATile == true)
                         {
                             // make sure that this object is on the ground - tile below it NOT EMPTY
 
@@ -168,11 +168,11 @@ namespace DraroNix
                         // Also, this was a quick hack to get this project on time ... method only existed in side scroller classes,
                         // not the higher, more generic object classes ... and only there to close project as "Center" position may
                         // have been used already to move the line of fire. I ASSUME bottom,center tile point usage.
-                        float fXDist = keyValue.Value.CalcDistanceTo(fXIn, fYIn); 
+                        float fDist = keyValue.Value.CalcDistanceTo(fXIn, fYIn); 
 
-                        if (fXDist < intClosestDist || intClosestDist == LWDefs.INVALID_DATA)
+                        if (fDist < intClosestDist || intClosestDist == LWDefs.INVALID_DATA)
                         {
-                            intClosestDist = (int)fXDist;
+                            intClosestDist = (int)fDist;
                             objClosestHit = keyValue.Value;
                         }
                     }

@@ -326,8 +326,8 @@ namespace DraroNix
             if (m_bHitCheckTilemapParent == true && m_tilemapParent != null)
             {
                 tileObject = m_tilemapParent.GetTilemapObjectAtPosition((int)(m_v3Position.X), (int)(m_v3Position.Y));
-                bool bDiagonalHitY;
-                bool bDiagonalHitX;
+                bool bDiagonalHit;
+                bool bDiagonalHitBelow;
                 if (tileObject != null)
                 {
                     if (tileObject.GetTileType() == (int)LWTilemapObject.TILE_TYPE.BLOCKED)
@@ -351,8 +351,8 @@ namespace DraroNix
                     // also perform the equation if the player is hitting a diagonal block head-on...
                     else if (tileObject.GetTileType() >= (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NE && tileObject.GetTileType() <= (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NW)
                     {
-                        bDiagonalHitY = OnCollision_Default_Diagonal(m_tilemapParent.GetTileRectAtPosition((int)(m_v3Position.X), (int)(m_v3Position.Y)), tileObject.GetTileType());
-                        if (bDiagonalHitY == true && this.GetCurrentAnimation() != "Jumping")
+                        bDiagonalHit = OnCollision_Default_Diagonal(m_tilemapParent.GetTileRectAtPosition((int)(m_v3Position.X), (int)(m_v3Position.Y)), tileObject.GetTileType());
+                        if (bDiagonalHit == true && this.GetCurrentAnimation() != "Jumping")
                         {
                             SetTileATop(tileObject);
                         }
@@ -383,8 +383,8 @@ namespace DraroNix
                         }
                         else if (tileObject.GetTileType() >= (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NE && tileObject.GetTileType() <= (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NW)
                         {
-                            bDiagonalHitX = OnCollision_Default_Diagonal(m_tilemapParent.GetTileRectAtPosition((int)(m_v3Position.X), (int)(m_v3Position.Y) + 1), tileObject.GetTileType());
-                            if (bDiagonalHitX == true && this.GetCurrentAnimation() != "Jumping")
+                            bDiagonalHitBelow = OnCollision_Default_Diagonal(m_tilemapParent.GetTileRectAtPosition((int)(m_v3Position.X), (int)(m_v3Position.Y) + 1), tileObject.GetTileType());
+                            if (bDiagonalHitBelow == true && this.GetCurrentAnimation() != "Jumping")
                             {
                                 SetTileATop(tileObject);
                             }

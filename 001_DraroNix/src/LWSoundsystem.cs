@@ -132,22 +132,22 @@ namespace DraroNix
 
             SoundEffect se = LWFileManager.ContentManager.Load<SoundEffect>( strSoundEffectIn );
 
-            List<SoundEffectInstance> mapInstances;
+            List<SoundEffectInstance> aInstances;
             if( m_mapSingleInstancesCache.ContainsKey( strSoundEffectIn ) == false )
             {
-                mapInstances = new List<SoundEffectInstance>( 10 );
-                m_mapSingleInstancesCache[strSoundEffectIn] = mapInstances;
+                aInstances = new List<SoundEffectInstance>( 10 );
+                m_mapSingleInstancesCache[strSoundEffectIn] = aInstances;
             }
             else
             {
-                mapInstances = m_mapSingleInstancesCache[strSoundEffectIn];
+                aInstances = m_mapSingleInstancesCache[strSoundEffectIn];
             }
 
             int i;
             SoundEffectInstance inst;
-            for( i = 0; i < mapInstances.Count; i++ )
+            for( i = 0; i < aInstances.Count; i++ )
             {
-                inst = mapInstances[i];
+                inst = aInstances[i];
                 if( inst.State == SoundState.Stopped )
                 {
                     inst.Volume = 0.1f;

@@ -37,11 +37,11 @@ namespace DraroNix
                 return null;
             }
 
-            LWSpritePack newTemplate = new LWSpritePack(strNewInternalNameIn);
-            newTemplate.SetSpriteSheetFilename(strSpriteSheetFilenameIn);
+            LWSpritePack newSpritePack = new LWSpritePack(strNewInternalNameIn);
+            newSpritePack.SetSpriteSheetFilename(strSpriteSheetFilenameIn);
 
-            m_mapSpritePacks[strNewInternalNameIn] = newTemplate;
-            return newTemplate;
+            m_mapSpritePacks[strNewInternalNameIn] = newSpritePack;
+            return newSpritePack;
         }
 
         public static LWSpritePack CreateNewTileSpritePack(string strNewInternalNameIn, string strSpriteSheetFilenameIn, 
@@ -54,12 +54,12 @@ namespace DraroNix
                 return null;
             }
 
-            LWSpritePack newTemplate = new LWSpritePack(strNewInternalNameIn);
-            newTemplate.SetSpriteSheetFilename(strSpriteSheetFilenameIn);
+            LWSpritePack newSpritePack = new LWSpritePack(strNewInternalNameIn);
+            newSpritePack.SetSpriteSheetFilename(strSpriteSheetFilenameIn);
 
-            m_mapSpritePacks[strNewInternalNameIn] = newTemplate;
+            m_mapSpritePacks[strNewInternalNameIn] = newSpritePack;
             m_aTileSpritePackNames.Add(strNewInternalNameIn);
-            return newTemplate;
+            return newSpritePack;
         }
 
         public static int GetTileSpritePackCount()

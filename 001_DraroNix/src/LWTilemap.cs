@@ -250,12 +250,12 @@ namespace DraroNix
             {
                 int intTileOriginX = obj.GetOriginTileX();
                 int intTileOriginY = obj.GetOriginTileY();
-                int intTileWidth = obj.GetTileSpan_Width();
-                int intTileHeight = obj.GetTileSpan_Height();
+                int intTileSpanX = obj.GetTileSpan_Width();
+                int intTileSpanY = obj.GetTileSpan_Height();
 
-                for ( int x = 0; x < intTileWidth; x++ )
+                for ( int x = 0; x < intTileSpanX; x++ )
                 {
-                    for ( int y = 0; y < intTileHeight; y++ )
+                    for ( int y = 0; y < intTileSpanY; y++ )
                     {
                         if ( IsTileInBounds( intTileOriginX + x, intTileOriginY + y ) )
                         {
@@ -749,18 +749,18 @@ namespace DraroNix
             m_aGridlineDrawRects_Vertical = new Rectangle[m_intMapWidth + 1];
             m_aGridlineDrawRects_Horizontal = new Rectangle[m_intMapHeight + 1];
 
-            int intMapWidthPxls = m_intMapHeight * m_intTilePxlHeight;
-            int intMapHeightPxls = m_intMapWidth * m_intTilePxlWidth;
+            int intMapHeightPxls = m_intMapHeight * m_intTilePxlHeight;
+            int intMapWidthPxls = m_intMapWidth * m_intTilePxlWidth;
 
 
             for ( int x = 0; x < m_intMapWidth + 1; x++ )
             {
-                m_aGridlineDrawRects_Vertical[x] = new Rectangle( ( x * m_intTilePxlWidth ) - 2, 0, 5, intMapWidthPxls );
+                m_aGridlineDrawRects_Vertical[x] = new Rectangle( ( x * m_intTilePxlWidth ) - 2, 0, 5, intMapHeightPxls );
             }
 
             for ( int y = 0; y < m_intMapHeight + 1; y++ )
             {
-                m_aGridlineDrawRects_Horizontal[y] = new Rectangle( 0, ( y * m_intTilePxlHeight ) - 2, intMapHeightPxls, 5 );
+                m_aGridlineDrawRects_Horizontal[y] = new Rectangle( 0, ( y * m_intTilePxlHeight ) - 2, intMapWidthPxls, 5 );
             }
         }
 
@@ -849,9 +849,9 @@ namespace DraroNix
                         spriteBatchIn.Draw( m_tex2dBlackSquare, m_aGridlineDrawRects_Vertical[x], Color.White );
                     }
 
-                    for ( int x = intStartY; x < intEndY; x++ )
+                    for ( int y = intStartY; y < intEndY; y++ )
                     {
-                        spriteBatchIn.Draw( m_tex2dBlackSquare, m_aGridlineDrawRects_Horizontal[x], Color.White );
+                        spriteBatchIn.Draw( m_tex2dBlackSquare, m_aGridlineDrawRects_Horizontal[y], Color.White );
                     }
                 }
             }

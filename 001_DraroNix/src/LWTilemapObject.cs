@@ -326,7 +326,7 @@ namespace DraroNix
         {
             bool bPreDestroyed = IsDestroyed();
 
-            int intPlayerID = base.AdjustCurHP(intChangeIn, intHitPosXIn, intHitPosYIn);
+            int intCurHP = base.AdjustCurHP(intChangeIn, intHitPosXIn, intHitPosYIn);
 
             if (IsDestroyed() && !bPreDestroyed)
             {
@@ -339,7 +339,7 @@ namespace DraroNix
                 }
             }
 
-            return intPlayerID;
+            return intCurHP;
         }
 
         public override void LoadContent(ContentManager inContentManager, string inAssetName)

@@ -141,9 +141,9 @@ namespace DraroNix.AI
         public void InformAI_ParentObjStopsInZone(LWTilemapZone tilemapZoneIn, LWBasicObject parentObjectIn)
         {
             LWAIMotivation foundMotivation = null;
-            for (int i = m_curAIRuleSet.GetAIMotivationCount(), j = 0; j < i; j++)
+            for (int intNumMotivations = m_curAIRuleSet.GetAIMotivationCount(), i = 0; i < intNumMotivations; i++)
             {
-                foundMotivation = m_curAIRuleSet.GetAIMotivationFromIndex(j);
+                foundMotivation = m_curAIRuleSet.GetAIMotivationFromIndex(i);
                 if (foundMotivation != null && foundMotivation.MotivationType == "ParentObjectStopsInZone")
                 {
                     if (foundMotivation.DataPool.GetDataAsString("[ZoneName]") == tilemapZoneIn.ZoneType)

@@ -22,7 +22,7 @@ namespace DraroNix.AI
 
 
         private string m_strRulesetName;
-		private List<LWAIRule> m_mapAIRules;		
+		private List<LWAIRule> m_aAIRules;		
 
         private Dictionary<string, LWAIMotivation> m_mapAIMotivations;
 
@@ -32,23 +32,23 @@ namespace DraroNix.AI
 		public LWAIRuleset(string strRulesetNameIn)
 		{
             m_strRulesetName = strRulesetNameIn;
-			m_mapAIRules = new List<LWAIRule>();
+			m_aAIRules = new List<LWAIRule>();
             m_mapAIMotivations = new Dictionary<string, LWAIMotivation>();			
 		}		
 
 		public void AddAIRule(LWAIRule ruleIn)
 		{
-			m_mapAIRules.Add(ruleIn);           
+			m_aAIRules.Add(ruleIn);           
 		}
 
 		public int GetAIRuleCount()
 		{
-			return m_mapAIRules.Count;
+			return m_aAIRules.Count;
 		}
 
 		public LWAIRule GetAIRuleByIndex(int intIndexIn)
 		{
-			return m_mapAIRules[intIndexIn];
+			return m_aAIRules[intIndexIn];
         }
 
         public void AddAIMotivation(LWAIMotivation motiveIn)
@@ -110,7 +110,7 @@ namespace DraroNix.AI
 						{
                             LWAIRule newRule = new LWAIRule(astrSplitLine[1]);
                             newRule.ParseFromStream(streamReaderIn);
-                            m_mapAIRules.Add(newRule);
+                            m_aAIRules.Add(newRule);
 						}
                         else if (dataTag == DATATAGS.DATATAG_ID_AIMOTIVATION)
                         {
