@@ -306,17 +306,17 @@ namespace DraroNix {
             FrictionX = m_objectTemplate.FrictionX;
             FrictionY = m_objectTemplate.FrictionY;
             if (m_objectTemplate.DoesGeneralDataExist("[DestructionTimer]")) { SetDestructionTimer(Convert.ToInt32(m_objectTemplate.GetGeneralData("[DestructionTimer]")));  }
-            if (m_objectTemplate.DoesGeneralDataExist("[AccelerationX]")) { SetXAcceleration((float)float.Parse(m_objectTemplate.GetGeneralData("[AccelerationX]"), CultureInfo.InvariantCulture)); }
-            if (m_objectTemplate.DoesGeneralDataExist("[AccelerationY]")) { SetYAcceleration((float)float.Parse(m_objectTemplate.GetGeneralData("[AccelerationY]"), CultureInfo.InvariantCulture)); }
+            if (m_objectTemplate.DoesGeneralDataExist("[AccelerationX]")) { SetXAcceleration(float.Parse(m_objectTemplate.GetGeneralData("[AccelerationX]"), CultureInfo.InvariantCulture)); }
+            if (m_objectTemplate.DoesGeneralDataExist("[AccelerationY]")) { SetYAcceleration(float.Parse(m_objectTemplate.GetGeneralData("[AccelerationY]"), CultureInfo.InvariantCulture)); }
             SetScale(m_objectTemplate.DefaultScale);
-            if (m_objectTemplate.DoesGeneralDataExist("[ScaleVelocity]")) { ScaleVelocity = (float)float.Parse(m_objectTemplate.GetGeneralData("[ScaleVelocity]"), CultureInfo.InvariantCulture); }
-            if (m_objectTemplate.DoesGeneralDataExist("[AlphaVelocity]")) { AlphaVelocity = (float)float.Parse(m_objectTemplate.GetGeneralData("[AlphaVelocity]"), CultureInfo.InvariantCulture); }
-            if (m_objectTemplate.DoesGeneralDataExist("[DestroySelfWhenAlphaIsBelow]")) { DestroySelfWhenAlphaIsBelow = (float)float.Parse(m_objectTemplate.GetGeneralData("[DestroySelfWhenAlphaIsBelow]"), CultureInfo.InvariantCulture); }
+            if (m_objectTemplate.DoesGeneralDataExist("[ScaleVelocity]")) { ScaleVelocity = float.Parse(m_objectTemplate.GetGeneralData("[ScaleVelocity]"), CultureInfo.InvariantCulture); }
+            if (m_objectTemplate.DoesGeneralDataExist("[AlphaVelocity]")) { AlphaVelocity = float.Parse(m_objectTemplate.GetGeneralData("[AlphaVelocity]"), CultureInfo.InvariantCulture); }
+            if (m_objectTemplate.DoesGeneralDataExist("[DestroySelfWhenAlphaIsBelow]")) { DestroySelfWhenAlphaIsBelow = float.Parse(m_objectTemplate.GetGeneralData("[DestroySelfWhenAlphaIsBelow]"), CultureInfo.InvariantCulture); }
             if (m_objectTemplate.DoesGeneralDataExist("[IgnoreGlobalTintOverride]")) { m_bIgnoreGlobalTintOverride = true; }
 
             SetOrigin(m_objectTemplate.OriginX, m_objectTemplate.OriginY);
             SetShowTrails(m_objectTemplate.ShowTrails);
-            if (m_objectTemplate.DoesGeneralDataExist("[TiltAtFullXVelocity]")) { m_fTiltAtFullXVelocity = (float)float.Parse(m_objectTemplate.GetGeneralData("[TiltAtFullXVelocity]"), CultureInfo.InvariantCulture); }
+            if (m_objectTemplate.DoesGeneralDataExist("[TiltAtFullXVelocity]")) { m_fTiltAtFullXVelocity = float.Parse(m_objectTemplate.GetGeneralData("[TiltAtFullXVelocity]"), CultureInfo.InvariantCulture); }
             if (m_spriteManager == null) {
                 String strTextureName = m_objectTemplate.Texture;
                 if(strTextureName != "") {
@@ -374,8 +374,7 @@ namespace DraroNix {
             }
         }
         public virtual void SetObjectTemplate(String strTemplateNameIn) {
-            LWObjectTemplate template = LWObjectTemplateLibrary.FindTemplate(strTemplateNameIn);
-            this.ObjectTemplate = template;
+            this.ObjectTemplate = LWObjectTemplateLibrary.FindTemplate(strTemplateNameIn);
             SetDataFromTemplate();
         }
         public String GetTemplateInternalName() {
@@ -571,8 +570,8 @@ namespace DraroNix {
             return m_v2DrawPosition;
         }
         public void CalcCloserPoint(float fX1, float fY1, float fX2, float fY2, ref Vector2 v2PositionOut) {
-            float fDistance1 = (float)Math.Sqrt(Math.Pow(GetXPos() - fX1, 2) + (double)Math.Pow(GetYPos() - fY1, 2));
-            float fDistance2 = (float)Math.Sqrt(Math.Pow(GetXPos() - fX2, 2) + (double)Math.Pow(GetYPos() - fY2, 2));
+            float fDistance1 = (float)Math.Sqrt(Math.Pow(GetXPos() - fX1, 2) + Math.Pow(GetYPos() - fY1, 2));
+            float fDistance2 = (float)Math.Sqrt(Math.Pow(GetXPos() - fX2, 2) + Math.Pow(GetYPos() - fY2, 2));
 
             if(fDistance1 < fDistance2) 
             { 
@@ -584,7 +583,7 @@ namespace DraroNix {
             }
         }
         public float CalcDistanceTo(float fXIn, float fYIn) {
-            return (float)Math.Sqrt(Math.Pow(GetXPos() - fXIn, 2) + (double)Math.Pow(GetYPos() - fYIn, 2));
+            return (float)Math.Sqrt(Math.Pow(GetXPos() - fXIn, 2) + Math.Pow(GetYPos() - fYIn, 2));
         }
         public void SetOrigin(float fXIn, float fYIn) {
             m_v2Origin.X = fXIn;
@@ -1077,10 +1076,10 @@ namespace DraroNix {
             float fHeight = CalcHeight();
 
             if(fWidth != 0) {
-                v2Return.X = GetXPos() + LWRandomizer.GetRandomNumber((float)fWidth, 0) - ((m_v2Origin.X * m_fScale));
+                v2Return.X = GetXPos() + LWRandomizer.GetRandomNumber(fWidth, 0) - ((m_v2Origin.X * m_fScale));
             }
             if (fHeight != 0) {
-                v2Return.Y = GetYPos() + LWRandomizer.GetRandomNumber((float)fHeight, 0) - ((m_v2Origin.Y * m_fScale));
+                v2Return.Y = GetYPos() + LWRandomizer.GetRandomNumber(fHeight, 0) - ((m_v2Origin.Y * m_fScale));
             }
 
             return v2Return;

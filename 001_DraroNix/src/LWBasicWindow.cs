@@ -275,8 +275,7 @@ namespace DraroNix
 
             bool bMouseBtnPressed = LWInputHandler.WasLeftMouseBtnPressed();
 
-            MouseState mouseState = Mouse.GetState();
-            int intMouseX = mouseState.X;
+            int intMouseX = Mouse.GetState().X;
             int intMouseY = Mouse.GetState().Y;
 
             int intNumUIObjects = m_aUIObjects.Count();

@@ -52,7 +52,7 @@ namespace DraroNix
             return (int)LWDefs.DIRECTIONS.COUNT;
          
          float fCalcAtan2 = (float)Math.Atan2((double)-fDiffY, (double)-fDiffX);
-         float fCalcAtan2_degr = (float)fCalcAtan2 * (180 / 3.14f);
+         float fCalcAtan2_degr = fCalcAtan2 * (180 / 3.14f);
 
          float fAdjustedAtan2_degr = 180 + fCalcAtan2_degr;
 

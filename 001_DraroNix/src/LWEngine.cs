@@ -68,7 +68,7 @@ namespace DraroNix
             g_aTilemapObjectPool = new List<LWTilemapObject>();
             for( int v = 0; v < 300; v++ )
             {
-                g_aBasicObjectPool.Add( new LWBasicObject( (LWGameScene)null, "" ) );
+                g_aBasicObjectPool.Add( new LWBasicObject( null, "" ) );
             }
 
             for( int v = 0; v < 10; v++ )
@@ -78,7 +78,7 @@ namespace DraroNix
 
             for( int v = 0; v < 500; v++ )
             {
-                g_aGameObjectPool.Add( new LWGameObject( (LWGameScene)null, "" ) );
+                g_aGameObjectPool.Add( new LWGameObject( null, "" ) );
                 g_aSidescrollerObjectPool.Add( new LWSidescrollerObject( null, "", null ) );
             }
 

@@ -412,16 +412,16 @@ namespace DraroNix
             {
                 if (objectIn != null)
                 {
-                    AdjustCurHP((int)modIn.NumericValue, (int)objectIn.GetXPos(), (int)objectIn.GetYPos());
+                    AdjustCurHP(modIn.NumericValue, (int)objectIn.GetXPos(), (int)objectIn.GetYPos());
                 }
                 else
                 {
-                    AdjustCurHP((int)modIn.NumericValue, 0, 0);
+                    AdjustCurHP(modIn.NumericValue, 0, 0);
                 }
             }
             else if (modIn.Action == "ADJUST_SCENE_TIMER")
             {
-                m_sceneParent.AdjustGameTimer((int)modIn.NumericValue);
+                m_sceneParent.AdjustGameTimer(modIn.NumericValue);
                 if (modIn.NumericValue < 0)
                 {
                     m_intInvulnerabilityTimer = 300;
@@ -437,7 +437,7 @@ namespace DraroNix
             }
             else if (modIn.Action == "SET_PLAYER_INVINCIBLE")
             {
-                m_intInvincibilityTimer = Convert.ToInt32(modIn.NumericValue);
+                m_intInvincibilityTimer = modIn.NumericValue;
             }
             else if (modIn.Action == "SEND_SCENE_MESSAGE")
             {
@@ -608,15 +608,13 @@ namespace DraroNix
         public int CalcTilePositionX()
         {
             if (m_tilemapParent == null) { return LWDefs.INVALID_DATA; }
-            int intTileX = (int)Math.Floor((double)(GetXPos() / m_tilemapParent.TilePixelWidth));
-            return intTileX;
+            return (int)Math.Floor((double)(GetXPos() / m_tilemapParent.TilePixelWidth));
         }
 
         public int CalcTilePositionY()
         {
             if (m_tilemapParent == null) { return LWDefs.INVALID_DATA; }
-            int intTileY = (int)Math.Floor((double)(GetYPos() / m_tilemapParent.TilePixelHeight));
-            return intTileY;
+            return (int)Math.Floor((double)(GetYPos() / m_tilemapParent.TilePixelHeight));
         }
 
         public void SetMovementBounds(int intX1In, int intY1In, int intX2In, int intY2In)
@@ -1337,7 +1335,7 @@ namespace DraroNix
                     {
                         if (spawnDef.AttachToParentObj)
                         {
-                            m_sceneParent.CreateObjectsFromSpawnDef(spawnDef, (int)0, (int)-80, m_tilemapParent, m_weaponObjectEquipped);
+                            m_sceneParent.CreateObjectsFromSpawnDef(spawnDef, 0, -80, m_tilemapParent, m_weaponObjectEquipped);
                         }
                         else
                         {

@@ -150,7 +150,7 @@ namespace DraroNix
 
         public static int GetPlayerCount()
         {
-            return m_mapPlayers.Count<KeyValuePair<int, LWPlayer>>();
+            return m_mapPlayers.Count();
         }
 
         public static LWDefs.INPUT_TYPE GetPlayerInputType(int intIDIn)
@@ -271,7 +271,7 @@ namespace DraroNix
 
         public static int GetNumItemsInRoulettePowerupList()
         {
-            return m_mapRoulettePowerupItems.Count<KeyValuePair<string, bool>>();
+            return m_mapRoulettePowerupItems.Count();
         }
 
         public static string GetItemInRoulettePowerupListByIndex(int intIndexIn)

@@ -35,8 +35,7 @@ namespace DraroNix
                 intMin = intAlt;
             }
 
-            int intWidth = m_random.Next(intMin, intMax);
-            return intWidth;
+            return m_random.Next(intMin, intMax);
         }
 
         public static bool GetRandomBool()

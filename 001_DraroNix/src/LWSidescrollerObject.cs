@@ -95,8 +95,8 @@ namespace DraroNix
             }
             this.ApplyFriction();
             
-            this.AdjustXPos((float)(m_v3Velocity.X));
-            this.AdjustYPos((float)(m_v3Velocity.Y));
+            this.AdjustXPos(m_v3Velocity.X);
+            this.AdjustYPos(m_v3Velocity.Y);
 
             UpdateMovementTowardsTargetPosition();
             RecalcDirection();

@@ -249,7 +249,7 @@ namespace DraroNix
                         LWSpriteState spriteState;
 
                         // indexes 3 thru 10 will be the collection rect, and possibly the animation rect
-                        if(strSplitLine.Count<string>() >= 11)
+                        if(strSplitLine.Count() >= 11)
                         {
                             spriteState = AddAnimationState(strAnimationStateIn
                                 , new Rectangle(Convert.ToInt32(strSplitLine[3]), Convert.ToInt32(strSplitLine[4]), Convert.ToInt32(strSplitLine[5]), Convert.ToInt32(strSplitLine[6]) )

@@ -89,15 +89,11 @@ namespace DraroNix
         public void AddAnimation(Rectangle rectAnimationStripIn, Rectangle rectFrameSizeIn, int intDirectionIn)
         {
             int intNumFrames;
-            int intAnimationWidth;
-            int intFrameWidth;
             int intXPos;
             int intYPos;
             Rectangle rectFrame;
 
             intNumFrames = rectAnimationStripIn.Width / rectFrameSizeIn.Width;
-            intAnimationWidth = rectAnimationStripIn.Width;
-            intFrameWidth = rectFrameSizeIn.Width;
 
             for (int i = 0; i < intNumFrames; i++)
             {
@@ -132,15 +128,11 @@ namespace DraroNix
         public void AddTintableAnimation(Rectangle rectAnimationStripIn, Rectangle rectFrameSizeIn, int intDirectionIn)
         {
             int intNumFrames;
-            int intAnimationWidth;
-            int intFrameWidth;
             int intXPos;
             int intYPos;
             Rectangle rectFrame;
 
             intNumFrames = rectAnimationStripIn.Width / rectFrameSizeIn.Width;
-            intAnimationWidth = rectAnimationStripIn.Width;
-            intFrameWidth = rectFrameSizeIn.Width;
 
             for (int i = 0; i < intNumFrames; i++)
             {

@@ -58,12 +58,12 @@ namespace DraroNix.AI
 
         public int GetAIMotivationCount()
         {
-            return m_mapAIMotivations.Count<KeyValuePair<string, LWAIMotivation>>();
+            return m_mapAIMotivations.Count();
         }
 
         public LWAIMotivation GetAIMotivationFromIndex(int intIndexIn)
         {
-            if (intIndexIn >= m_mapAIMotivations.Count<KeyValuePair<string, LWAIMotivation>>())
+            if (intIndexIn >= m_mapAIMotivations.Count())
             {
                 return null;
             }
