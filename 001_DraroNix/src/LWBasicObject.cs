@@ -252,7 +252,7 @@ namespace DraroNix {
             m_fAlpha = 255.0f;
             m_fAlphaVelocity = 0.0f;
             m_fDestroySelfWhenAlphaIsBelow = LWDefs.INVALID_DATA;
-            m_intDirection = 0;
+            m_intDirection = (int)LWDefs.DIRECTIONS.DEFAULT;
             m_directionCalculator = null;
             m_rectDestructionBounds = new Rectangle();
             m_intDestructionTimer = 0;
@@ -623,7 +623,7 @@ namespace DraroNix {
             m_bFlipVertical = !m_bFlipVertical;
         }
         public virtual void RecalcDirection() {
-            m_intDirection = 0;
+            m_intDirection = (int)LWDefs.DIRECTIONS.DEFAULT;
         }
         public bool IsMoving() {
             return m_v3Velocity != Vector3.Zero || m_v3Acceleration != Vector3.Zero;
@@ -795,11 +795,11 @@ namespace DraroNix {
             if(!m_bShouldAutoFlipBasedOnSpeed) { return; }
 
             //if not flipped, use primary directions
-            if(m_intDirection >= 1 && m_intDirection <= 5) {
+            if(m_intDirection >= (int)LWDefs.DIRECTIONS.NORTH && m_intDirection <= (int)LWDefs.DIRECTIONS.SOUTH) {
                 this.FlipHorizontal = false;
                 return;
             }
-            if(m_intDirection >= 1 && m_intDirection <= 8) {
+            if(m_intDirection >= (int)LWDefs.DIRECTIONS.NORTH && m_intDirection <= (int)LWDefs.DIRECTIONS.NORTH_WEST) {
                 this.FlipHorizontal = true;
                 return;
             }

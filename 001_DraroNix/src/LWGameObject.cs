@@ -127,7 +127,7 @@ namespace DraroNix
             m_bHitCheckEnemyLayer = false;
             m_bHitCheckBulletLayer = false;
             m_bHitCheckTilemapParent = false;
-            m_intCollisionBehavior = 0;
+            m_intCollisionBehavior = (int)LWDefs.COLLISION_BEHAVIORS.DEFAULT;
 
             m_bShouldDamageTiles = false;
             m_bCanTrigger_GotoMapTiles = false;
@@ -184,7 +184,7 @@ namespace DraroNix
             }
             if (m_objectTemplate.DoesGeneralDataExist("[CollisionBehavior_Rebound]"))
             {
-                m_intCollisionBehavior = 1;
+                m_intCollisionBehavior = (int)LWDefs.COLLISION_BEHAVIORS.REBOUND;
             }
 
             if (m_objectTemplate.DoesGeneralDataExist("[IsRoulettePowerup]"))
@@ -599,7 +599,7 @@ namespace DraroNix
                 intDirection = LWDirectionCalculator.CalcDirection_FullRotation(m_v3LastPosition, m_v3BasePosition);
             }
 
-            if (intDirection != 9)
+            if (intDirection != (int)LWDefs.DIRECTIONS.COUNT)
             {
                 m_intDirection = intDirection;
             }
@@ -740,17 +740,17 @@ namespace DraroNix
                     int intTileType = tileObj.GetTileType();
                     switch (intTileType)
                     {
-                        case 1:
+                        case (int)LWTilemapObject.TILE_TYPE.BLOCKED:
                             {
                                 bHitCheckOccurred = true;
                                 switch (m_intCollisionBehavior)
                                 {
-                                    case 0:
+                                    case (int)LWDefs.COLLISION_BEHAVIORS.DEFAULT:
                                         {
                                             OnCollision_Default(ref tileObj, CalcTilePositionX(), CalcTilePositionY());
                                         }
                                         break;
-                                    case 1:
+                                    case (int)LWDefs.COLLISION_BEHAVIORS.REBOUND:
                                         {
                                             OnCollision_Rebound(tileObj, CalcTilePositionX(), CalcTilePositionY());
                                         }
@@ -758,22 +758,22 @@ namespace DraroNix
                                 }
                             }
                             break;
-                        case 2:
-                        case 3:
-                        case 4:
-                        case 5:
+                        case (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NE:
+                        case (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_SE:
+                        case (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_SW:
+                        case (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NW:
                             {
-                                if (CollisionBehavior == 0)
+                                if (CollisionBehavior == (int)LWDefs.COLLISION_BEHAVIORS.DEFAULT)
                                 {
                                     bHitCheckOccurred = OnCollision_Default_Diagonal(m_tilemapParent.GetTileRectAtPosition((int)m_v3BasePosition.X, (int)m_v3BasePosition.Y), tileObj.GetTileType());
                                 }
-                                else if (CollisionBehavior == 1)
+                                else if (CollisionBehavior == (int)LWDefs.COLLISION_BEHAVIORS.REBOUND)
                                 {
                                     bHitCheckOccurred = OnCollision_Rebound_Diagonal(m_tilemapParent.GetTileRectAtPosition((int)m_v3BasePosition.X, (int)m_v3BasePosition.Y), tileObj.GetTileType());
                                 }
                             }
                             break;
-                        case 9:
+                        case (int)LWTilemapObject.TILE_TYPE.GOTO_MAP:
                             {
                                 if (m_bCanTrigger_GotoMapTiles == true)
                                 {
@@ -1001,7 +1001,7 @@ namespace DraroNix
                     tileIn = m_tilemapParent.GetTilemapObject(intTileXIn, intTileYIn);
                     return CalcSideOfTileHit( ref tileIn, ref v2IntersectionPtOut, ref intTileXIn, ref intTileYIn, prevTile);
                 }
-                return 1;
+                return (int)LWDefs.SIDE_OF_RECTANGLE.TOP;
             }
             lineTop = new LWLine(rectTiles.Left, rectTiles.Bottom, rectTiles.Right, rectTiles.Bottom);
             if (lineToTest.IntersectsLine(lineTop, ref v2IntersectionPtOut))
@@ -1013,7 +1013,7 @@ namespace DraroNix
                     tileIn = m_tilemapParent.GetTilemapObject(intTileXIn, intTileYIn);
                     return CalcSideOfTileHit(ref tileIn, ref v2IntersectionPtOut, ref intTileXIn, ref intTileYIn, prevTile);
                 }
-                return 3;
+                return (int)LWDefs.SIDE_OF_RECTANGLE.BOTTOM;
             }
 
             LWLine lineSide = new LWLine(rectTiles.Left, rectTiles.Top, rectTiles.Left, rectTiles.Bottom);
@@ -1026,7 +1026,7 @@ namespace DraroNix
                     tileIn = m_tilemapParent.GetTilemapObject(intTileXIn, intTileYIn);
                     return CalcSideOfTileHit(ref tileIn, ref v2IntersectionPtOut, ref intTileXIn, ref intTileYIn, prevTile);
                 }
-                return 4;
+                return (int)LWDefs.SIDE_OF_RECTANGLE.LEFT;
             }
             lineSide = new LWLine(rectTiles.Right, rectTiles.Top, rectTiles.Right, rectTiles.Bottom);
             if (lineToTest.IntersectsLine(lineSide, ref v2IntersectionPtOut))
@@ -1038,9 +1038,9 @@ namespace DraroNix
                     tileIn = m_tilemapParent.GetTilemapObject(intTileXIn, intTileYIn);
                     return CalcSideOfTileHit(ref tileIn, ref v2IntersectionPtOut, ref intTileXIn, ref intTileYIn, prevTile);
                 }
-                return 2;
+                return (int)LWDefs.SIDE_OF_RECTANGLE.RIGHT;
             }
-            return 0;
+            return (int)LWDefs.SIDE_OF_RECTANGLE.INVALID;
         }
 
         public virtual void OnCollision_Default(ref LWTilemapObject tileObjIn, int intTileXIn, int intTileYIn)
@@ -1173,11 +1173,11 @@ namespace DraroNix
         {
             LWLine lineToTest = new LWLine(m_v3LastPosition.X, m_v3LastPosition.Y, m_v3BasePosition.X, m_v3BasePosition.Y);
             LWLine lineToCheck = null;
-            if (intTileTypeIn == 2 || intTileTypeIn == 4)
+            if (intTileTypeIn == (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NE || intTileTypeIn == (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_SW)
             {
                 lineToCheck = new LWLine(rectHit.Left, rectHit.Top, rectHit.Right, rectHit.Bottom);
             }
-            else if (intTileTypeIn == 3 || intTileTypeIn == 5)
+            else if (intTileTypeIn == (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_SE || intTileTypeIn == (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NW)
             {
                 lineToCheck = new LWLine(rectHit.Left, rectHit.Bottom, rectHit.Right, rectHit.Top);
             }
@@ -1199,11 +1199,11 @@ namespace DraroNix
         {
             LWLine lineToTest = new LWLine(m_v3LastPosition.X, m_v3LastPosition.Y, m_v3BasePosition.X, m_v3BasePosition.Y);
             LWLine lineToCheck = null;
-            if (intTileTypeIn == 2 || intTileTypeIn == 4)
+            if (intTileTypeIn == (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NE || intTileTypeIn == (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_SW)
             {
                 lineToCheck = new LWLine(rectHit.Left, rectHit.Top, rectHit.Right, rectHit.Bottom);
             }
-            else if (intTileTypeIn == 3 || intTileTypeIn == 5)
+            else if (intTileTypeIn == (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_SE || intTileTypeIn == (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NW)
             {
                 lineToCheck = new LWLine(rectHit.Left, rectHit.Bottom, rectHit.Right, rectHit.Top);
             }

@@ -565,7 +565,7 @@ namespace DraroNix
                                         tilemapObj.LoadContent(LWFileManager.ContentManager);
                                         tilemapObj.FlipHorizontal = m_gameobjEditorNub.FlipHorizontal;
 
-                                        if (tilemapObj.GetTileType() == 18)
+                                        if (tilemapObj.GetTileType() == (int)LWTilemapObject.TILE_TYPE.SPAWN_OBJECTS)
                                         {
                                             LWSpawnDef spawnDef = new LWSpawnDef("EI2_BigBallOfAcid");
                                             spawnDef.Likelihood = 0.5f;

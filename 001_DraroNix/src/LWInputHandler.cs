@@ -68,7 +68,7 @@ namespace DraroNix
         static public bool WasButtonPressed(PlayerIndex playerIndexIn, Buttons buttonIn)
         {
             //validate player index
-            if ((int)playerIndexIn > 3)
+            if (playerIndexIn > PlayerIndex.Four)
             {
                 return (false);
             }

@@ -180,7 +180,7 @@ namespace DraroNix
             int intSide = this.CalcSideOfTileHit(ref tileIn, ref vector2Dest, ref intTileXIn, ref intTileYIn, null);
             
 
-            if (intSide == 1)
+            if (intSide == (int)LWDefs.SIDE_OF_RECTANGLE.TOP)
             {
                 // hit the top of the tile
 
@@ -217,7 +217,7 @@ namespace DraroNix
                     this.SetTileATop(tileIn);
                 }
             }
-            else if (intSide == 3)
+            else if (intSide == (int)LWDefs.SIDE_OF_RECTANGLE.BOTTOM)
             {
                 // hit the bottom of the tile
 
@@ -247,7 +247,7 @@ namespace DraroNix
                 }
                 SetPosition(vector2Dest.X, vector2Dest.Y + 1);
             }
-            else if (intSide == 4)
+            else if (intSide == (int)LWDefs.SIDE_OF_RECTANGLE.LEFT)
             {
                 // hit the left side of the tile
                 SetXVelocity(0);
@@ -257,7 +257,7 @@ namespace DraroNix
                     m_AIBrain.onHitWall();
                 }
             }
-            else if (intSide == 2)
+            else if (intSide == (int)LWDefs.SIDE_OF_RECTANGLE.RIGHT)
             {
                 // hit the right side of the tile
                 SetXVelocity(0);

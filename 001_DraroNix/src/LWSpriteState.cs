@@ -48,7 +48,7 @@ namespace DraroNix
             if (bMultidirectionalIn)
             {
                 // 4 corners + 4 directions + static pose
-                m_intDirections = 9;
+                m_intDirections = (int)LWDefs.DIRECTIONS.COUNT;
             }
             else
             {

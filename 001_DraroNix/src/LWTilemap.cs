@@ -454,9 +454,9 @@ namespace DraroNix
                 return false;
             }
 
-            if ( m_aTilemap[intTileXIn, intTileYIn].GetTileType() == 1 ||
-                 m_aTilemap[intTileXIn, intTileYIn].GetTileType() == 4 ||
-                 m_aTilemap[intTileXIn, intTileYIn].GetTileType() == 3 )
+            if ( m_aTilemap[intTileXIn, intTileYIn].GetTileType() == (int)LWTilemapObject.TILE_TYPE.BLOCKED ||
+                 m_aTilemap[intTileXIn, intTileYIn].GetTileType() == (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_SW ||
+                 m_aTilemap[intTileXIn, intTileYIn].GetTileType() == (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_SE )
             {
                 return true;
             }
@@ -476,9 +476,9 @@ namespace DraroNix
                 return false;
             }
 
-            if ( m_aTilemap[intTileXIn, intTileYIn].GetTileType() == 1 ||
-                 m_aTilemap[intTileXIn, intTileYIn].GetTileType() == 5 ||
-                 m_aTilemap[intTileXIn, intTileYIn].GetTileType() == 2 )
+            if ( m_aTilemap[intTileXIn, intTileYIn].GetTileType() == (int)LWTilemapObject.TILE_TYPE.BLOCKED ||
+                 m_aTilemap[intTileXIn, intTileYIn].GetTileType() == (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NW ||
+                 m_aTilemap[intTileXIn, intTileYIn].GetTileType() == (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NE )
             {
                 return true;
             }
@@ -498,9 +498,9 @@ namespace DraroNix
                 return false;
             }
 
-            if ( m_aTilemap[intTileXIn, intTileYIn].GetTileType() == 1 ||
-                 m_aTilemap[intTileXIn, intTileYIn].GetTileType() == 5 ||
-                 m_aTilemap[intTileXIn, intTileYIn].GetTileType() == 4 )
+            if ( m_aTilemap[intTileXIn, intTileYIn].GetTileType() == (int)LWTilemapObject.TILE_TYPE.BLOCKED ||
+                 m_aTilemap[intTileXIn, intTileYIn].GetTileType() == (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NW ||
+                 m_aTilemap[intTileXIn, intTileYIn].GetTileType() == (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_SW )
             {
                 return true;
             }
@@ -525,9 +525,9 @@ namespace DraroNix
                 return false;
             }
 
-            if ( m_aTilemap[intTileXIn, intTileYIn].GetTileType() == 1 ||
-                 m_aTilemap[intTileXIn, intTileYIn].GetTileType() == 2 ||
-                 m_aTilemap[intTileXIn, intTileYIn].GetTileType() == 3 )
+            if ( m_aTilemap[intTileXIn, intTileYIn].GetTileType() == (int)LWTilemapObject.TILE_TYPE.BLOCKED ||
+                 m_aTilemap[intTileXIn, intTileYIn].GetTileType() == (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_NE ||
+                 m_aTilemap[intTileXIn, intTileYIn].GetTileType() == (int)LWTilemapObject.TILE_TYPE.BLOCKED_DIAG_SE )
             {
                 return true;
             }

@@ -274,7 +274,7 @@ namespace DraroNix
 
         public override void RecalcDirection()
         {
-            m_intDirection = 0;
+            m_intDirection = (int)LWDefs.DIRECTIONS.DEFAULT;
         }
 
         public bool ShouldAddToUpdateList()

@@ -45,7 +45,7 @@ namespace DraroNix
          if (m_tex2dSpriteTexture == null) //No image to draw
             return;
 
-         SpriteEffects effectsCurrent = 0;
+         SpriteEffects effectsCurrent = SpriteEffects.None;
 
          //Default behavior
          Rectangle rectCurSpriteRect = Rectangle.Empty;
