@@ -306,40 +306,40 @@ namespace DraroNixSandbox
                     }
 
                     #region Update Ball Velocity
-                    Rectangle rectBrickUnAdjusted = gameobjHitBrick.CalcAdjustedBoundingBox();
+                    Rectangle rectBrickAdjusted = gameobjHitBrick.CalcAdjustedBoundingBox();
 
-                    int intDistFromTop = Math.Abs(rectBrickUnAdjusted.Top - rectBall.Y);
-                    int intDistFromBottom = Math.Abs(rectBrickUnAdjusted.Bottom - rectBall.Y);
-                    int intDistFromRight = Math.Abs(rectBrickUnAdjusted.Right - rectBall.X);
-                    int intDistFromLeft = Math.Abs(rectBrickUnAdjusted.Left - rectBall.X);
+                    int intDistFromTop = Math.Abs(rectBrickAdjusted.Top - rectBall.Y);
+                    int intDistFromBottom = Math.Abs(rectBrickAdjusted.Bottom - rectBall.Y);
+                    int intDistFromRight = Math.Abs(rectBrickAdjusted.Right - rectBall.X);
+                    int intDistFromLeft = Math.Abs(rectBrickAdjusted.Left - rectBall.X);
 
                     if (intDistFromTop < intDistFromBottom
                         && intDistFromTop < intDistFromRight
                         && intDistFromTop < intDistFromLeft)
                     {
                         m_gameobjBall.SetYVelocity(Math.Abs(m_gameobjBall.GetYVelocity()) * -1);
-                        m_gameobjBall.SetPosition(m_gameobjBall.GetPostion().X, rectBrickUnAdjusted.Top - 1);
+                        m_gameobjBall.SetPosition(m_gameobjBall.GetPostion().X, rectBrickAdjusted.Top - 1);
                     }
                     else if (intDistFromBottom < intDistFromTop
                             && intDistFromBottom < intDistFromRight
                         && intDistFromBottom < intDistFromLeft)
                     {
                         m_gameobjBall.SetYVelocity(Math.Abs(m_gameobjBall.GetYVelocity()));
-                        m_gameobjBall.SetPosition(m_gameobjBall.GetPostion().X, rectBrickUnAdjusted.Bottom + 1);
+                        m_gameobjBall.SetPosition(m_gameobjBall.GetPostion().X, rectBrickAdjusted.Bottom + 1);
                     }
                     else if (intDistFromRight < intDistFromTop
                             && intDistFromRight < intDistFromBottom
                             && intDistFromRight < intDistFromLeft)
                     {
                         m_gameobjBall.SetXVelocity(Math.Abs(m_gameobjBall.GetXVelocity()));
-                        m_gameobjBall.SetPosition(rectBrickUnAdjusted.Right + 1, m_gameobjBall.GetPostion().Y);
+                        m_gameobjBall.SetPosition(rectBrickAdjusted.Right + 1, m_gameobjBall.GetPostion().Y);
                     }
                     else if (intDistFromLeft < intDistFromTop
                             && intDistFromLeft < intDistFromBottom
                             && intDistFromLeft < intDistFromRight)
                     {
                         m_gameobjBall.SetXVelocity(Math.Abs(m_gameobjBall.GetXVelocity()) * -1);
-                        m_gameobjBall.SetPosition(rectBrickUnAdjusted.Left - 1, m_gameobjBall.GetPostion().Y);
+                        m_gameobjBall.SetPosition(rectBrickAdjusted.Left - 1, m_gameobjBall.GetPostion().Y);
                     }
                     else
                     {

@@ -27,7 +27,7 @@ namespace DraroNixSandbox
         private float m_fRandLikelihoodOfFallingObjs;
         private int intMaxTimeUntilNextObjectFalls;
         private int intCurTimeUntilNextObjectFalls;
-        private int m_intTimeSinceLastBigToy;
+        private int m_intTimeUntilNextBigToy;
 
         private int m_intVictoryTextCountdown;
         private int m_intTimeUpTextCountdown;
@@ -199,7 +199,7 @@ namespace DraroNixSandbox
             intMaxTimeUntilNextObjectFalls = 70;
             intCurTimeUntilNextObjectFalls = 0;
 
-            m_intTimeSinceLastBigToy = 1500;
+            m_intTimeUntilNextBigToy = 1500;
         }
 
         public override void SetGameplayStatus(LWDefs.GAMEPLAY_STATUS gameplayStatusIn)
@@ -376,7 +376,7 @@ namespace DraroNixSandbox
             }
             // decrement some "like every sec" timers
             intCurTimeUntilNextObjectFalls--;
-            m_intTimeSinceLastBigToy--;
+            m_intTimeUntilNextBigToy--;
 
             // check if it's time for enemies or pickups to fall from the sky
             if (m_bScenePaused == false &&
@@ -388,10 +388,10 @@ namespace DraroNixSandbox
 
                 // Handle big blue toys first
                 if (m_objKevinsHeart == null &&
-                    m_intTimeSinceLastBigToy < 0 &&
+                    m_intTimeUntilNextBigToy < 0 &&
                     LWRandomizer.GetRandomNumber(20, 1) == 1)
                 {
-                    m_intTimeSinceLastBigToy = 1500;
+                    m_intTimeUntilNextBigToy = 1500;
                     objToDrop = ((LWGameObject)CreateObjectFromTemplate(LWObjectTemplateLibrary.FindTemplate("ES7_Toy_BigBlue_1"), true));
                 }
                 // drop coin
@@ -897,8 +897,8 @@ namespace DraroNixSandbox
 
             // movement
             // Use a float value so that the stick has analog control.
-            float f2 = GamePad.GetState(playerIndexIn).ThumbSticks.Left.X;
-            objectIn.AdjustXVelocity(f2, false);
+            float fLeftStickX = GamePad.GetState(playerIndexIn).ThumbSticks.Left.X;
+            objectIn.AdjustXVelocity(fLeftStickX, false);
 
             if (LWInputHandler.IsButtonDown(playerIndexIn, Buttons.DPadLeft))
             {
@@ -1148,7 +1148,7 @@ namespace DraroNixSandbox
             }
 
             intMaxTimeUntilNextObjectFalls = 70 - ((intCurHero - 1) * 15);
-            m_intTimeSinceLastBigToy = 1500;
+            m_intTimeUntilNextBigToy = 1500;
 
 
 

@@ -74,11 +74,11 @@ namespace DraroNixSandbox
             m_uiobjABtn.TextShadowColor = Color.Gray;
             m_uiobjABtn.TextPosition = new Vector2(50, 0);
 
-            LWUIObject uiobjBBtn = NewUIObject("StartButton", 800, 650, "ES7_UI_StartButton_Small");
-            uiobjBBtn.Text = "Skip";
-            uiobjBBtn.TextHasOutline = true;
-            uiobjBBtn.TextShadowColor = Color.Gray;
-            uiobjBBtn.TextPosition = new Vector2(50, 0);
+            LWUIObject uiobjStartBtn = NewUIObject("StartButton", 800, 650, "ES7_UI_StartButton_Small");
+            uiobjStartBtn.Text = "Skip";
+            uiobjStartBtn.TextHasOutline = true;
+            uiobjStartBtn.TextShadowColor = Color.Gray;
+            uiobjStartBtn.TextPosition = new Vector2(50, 0);
         }
 
         public void Unhide(string strNextLevel)

@@ -365,20 +365,20 @@ namespace DraroNixSandbox
 			m_uiobjSelectionCursor.SetXPos(this.m_auiobjItemGrid[0, 0].GetXPos() + 10.0f);
 			m_uiobjSelectionCursor.SetYPos(this.m_auiobjItemGrid[0, 0].GetYPos() + 10.0f);
 			
-			int intPos1 = -10;
-			int intPos2 = (int)m_uiobjCatImage.GetYPos();
+			int intTargetPosX = -10;
+			int intTargetPosY = (int)m_uiobjCatImage.GetYPos();
 			
 			m_uiobjCatImage.AdjustXPos(-600.0f);
-			m_uiobjCatImage.SetTargetPosX((float)intPos1);
-			m_uiobjCatImage.SetTargetPosY((float)intPos2);
+			m_uiobjCatImage.SetTargetPosX((float)intTargetPosX);
+			m_uiobjCatImage.SetTargetPosY((float)intTargetPosY);
 			m_uiobjCatImage.AccelerationTowardsTarget = 0.2f;
 			
-			intPos1 = 600;
-			intPos2 = (int)m_uiobjScrollBG.GetYPos();
+			intTargetPosX = 600;
+			intTargetPosY = (int)m_uiobjScrollBG.GetYPos();
 			
 			m_uiobjScrollBG.AdjustXPos(800.0f);
-			m_uiobjScrollBG.SetTargetPosX((float)intPos1);
-			m_uiobjScrollBG.SetTargetPosY((float)intPos2);
+			m_uiobjScrollBG.SetTargetPosX((float)intTargetPosX);
+			m_uiobjScrollBG.SetTargetPosY((float)intTargetPosY);
 			m_uiobjScrollBG.AccelerationTowardsTarget = 1.0f;
 		}
 		

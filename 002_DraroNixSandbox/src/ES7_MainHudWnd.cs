@@ -330,11 +330,11 @@ namespace DraroNixSandbox
                 {
                     m_uiobjBossHP.Unhide();
                 }
-                EI2_MainGame tmpMainGist = ((EI2_MainGame)LWUIManager.MainGameScene);
-                if (tmpMainGist.m_objKevinsHeart != null &&
-                    m_intBossHP != tmpMainGist.m_objKevinsHeart.CurrentHP)
+                EI2_MainGame mainGameScene = ((EI2_MainGame)LWUIManager.MainGameScene);
+                if (mainGameScene.m_objKevinsHeart != null &&
+                    m_intBossHP != mainGameScene.m_objKevinsHeart.CurrentHP)
                 {
-                    m_intBossHP = tmpMainGist.m_objKevinsHeart.CurrentHP;
+                    m_intBossHP = mainGameScene.m_objKevinsHeart.CurrentHP;
                     m_uiobjBossHP.Text = "";
                     m_uiobjBossHP.Text += m_intBossHP;
                     m_uiobjBossHP.Text += " HP";

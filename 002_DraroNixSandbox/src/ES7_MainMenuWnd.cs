@@ -212,15 +212,15 @@ namespace DraroNixSandbox
             LWGameplaySession.GetPlayer(2).IsReadyToPlay = false;
         }
         //----------------------------------------------------------------------
-        private void SetCursorSelection(LWUIObject m_uiobjIn)
+        private void SetCursorSelection(LWUIObject uiobjIn)
         {
-            if (m_uiobjSelected == m_uiobjIn)
+            if (m_uiobjSelected == uiobjIn)
                 return;
 
-            m_uiobjSelected = m_uiobjIn;
+            m_uiobjSelected = uiobjIn;
             m_uiobjCursor.SnapToTargetPosition();
-            m_uiobjCursor.SetTargetPosX(m_uiobjIn.GetBasePostion().X);
-            m_uiobjCursor.SetTargetPosY(m_uiobjIn.GetBasePostion().Y);
+            m_uiobjCursor.SetTargetPosX(uiobjIn.GetBasePostion().X);
+            m_uiobjCursor.SetTargetPosY(uiobjIn.GetBasePostion().Y);
 
 
             if (m_uiobjSelected == m_uiobjStoryBG)

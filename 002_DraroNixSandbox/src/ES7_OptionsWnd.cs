@@ -127,17 +127,17 @@ namespace DraroNixSandbox
             m_uiobjSelected = m_uiobjMusicBtn;
         }
 
-        private void SetCursorSelection(LWUIObject m_uiobjIn)
+        private void SetCursorSelection(LWUIObject uiobjIn)
         {
-            if (m_uiobjSelected == m_uiobjIn)
+            if (m_uiobjSelected == uiobjIn)
             {
                 return;
             }
 
-            m_uiobjSelected = m_uiobjIn;
+            m_uiobjSelected = uiobjIn;
             m_uiobjCursor.SnapToTargetPosition();
-            m_uiobjCursor.SetTargetPosX(m_uiobjIn.GetBasePostion().X);
-            m_uiobjCursor.SetTargetPosY(m_uiobjIn.GetBasePostion().Y);
+            m_uiobjCursor.SetTargetPosX(uiobjIn.GetBasePostion().X);
+            m_uiobjCursor.SetTargetPosY(uiobjIn.GetBasePostion().Y);
         }
 
         /// <summary>
@@ -205,8 +205,8 @@ namespace DraroNixSandbox
                 LWSoundsystem.playSingleSound("Audio/ES7_SFX_MenuSelection_2");
                 if (m_uiobjSelected == m_uiobjMusicBtn)
                 {
-                    bool bLastState = LWSoundsystem.ToggleMusic();
-                    if (bLastState == true)
+                    bool bNewState = LWSoundsystem.ToggleMusic();
+                    if (bNewState == true)
                     {
                         m_uiobjMusicBtn.Text = "Music - ON";
                         LWSoundsystem.PlayMusic("ES7_TheSetupScreenSong");
@@ -219,8 +219,8 @@ namespace DraroNixSandbox
                 }
                 else if (m_uiobjSelected == m_uiobjSoundFXBtn)
                 {
-                    bool bLastState = LWSoundsystem.ToggleSoundFX();
-                    if (bLastState == true)
+                    bool bNewState = LWSoundsystem.ToggleSoundFX();
+                    if (bNewState == true)
                     {
                         m_uiobjSoundFXBtn.Text = "SoundFX - ON";
                     }
@@ -231,8 +231,8 @@ namespace DraroNixSandbox
                 }
                 else if (m_uiobjSelected == m_uiobjPlayerHUDsBtn)
                 {
-                    bool bLastState = LWGameplaySession.TogglePlayerArrows();
-                    if (bLastState == true)
+                    bool bNewState = LWGameplaySession.TogglePlayerArrows();
+                    if (bNewState == true)
                     {
                         m_uiobjPlayerHUDsBtn.Text = "Player Arrows - ON";
                     }

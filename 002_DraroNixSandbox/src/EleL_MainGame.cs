@@ -176,10 +176,10 @@ namespace DraroNixSandbox
                 var gamepadState = GamePad.GetState(PlayerIndex.One);
 
                 // Apply thumbstick layout to a velocity for box movement.
-                Single DeadZone = gamepadState.ThumbSticks.Left.X;
-                m_gameobjHelicopter.AdjustXVelocity(DeadZone, false);
-                DeadZone = GamePad.GetState(PlayerIndex.One).ThumbSticks.Left.Y;
-                m_gameobjHelicopter.AdjustYVelocity((-1.0f) * DeadZone, false);
+                Single fAdjust = gamepadState.ThumbSticks.Left.X;
+                m_gameobjHelicopter.AdjustXVelocity(fAdjust, false);
+                fAdjust = GamePad.GetState(PlayerIndex.One).ThumbSticks.Left.Y;
+                m_gameobjHelicopter.AdjustYVelocity((-1.0f) * fAdjust, false);
 
                 // d-pad movement
                 if (m_gameobjHelicopter.GetYVelocity() == 0.0f)

@@ -90,23 +90,23 @@ namespace DraroNixSandbox
 
             if (!gamepadstateCurUpdate.IsConnected)
             {
-                KeyboardState kyboardstateCurUpdate_Left = Keyboard.GetState();
-                if (kyboardstateCurUpdate_Left.IsKeyDown(Keys.Left) == true)
+                KeyboardState keyboardstateCurUpdate_Left = Keyboard.GetState();
+                if (keyboardstateCurUpdate_Left.IsKeyDown(Keys.Left) == true)
                 {
                     m_gameobjHelicopter.AdjustXVelocity(-0.5f, false);
                 }
-                KeyboardState kyboardstateCurUpdate_Right = Keyboard.GetState();
-                if (kyboardstateCurUpdate_Right.IsKeyDown(Keys.Right) == true)
+                KeyboardState keyboardstateCurUpdate_Right = Keyboard.GetState();
+                if (keyboardstateCurUpdate_Right.IsKeyDown(Keys.Right) == true)
                 {
                     m_gameobjHelicopter.AdjustXVelocity(0.5f, false);
                 }
-                KeyboardState kyboardstateCurUpdate_Left2 = Keyboard.GetState();
-                if (kyboardstateCurUpdate_Left2.IsKeyDown(Keys.Up) == true)
+                KeyboardState keyboardstateCurUpdate_Up = Keyboard.GetState();
+                if (keyboardstateCurUpdate_Up.IsKeyDown(Keys.Up) == true)
                 {
                     m_gameobjHelicopter.AdjustYVelocity(-0.5f, false);
                 }
-                KeyboardState kyboardstateCurUpdate_Right3 = Keyboard.GetState();
-                if (kyboardstateCurUpdate_Right3.IsKeyDown(Keys.Down) == true)
+                KeyboardState keyboardstateCurUpdate_Down = Keyboard.GetState();
+                if (keyboardstateCurUpdate_Down.IsKeyDown(Keys.Down) == true)
                 {
                     m_gameobjHelicopter.AdjustYVelocity(0.5f, false);
                 }
@@ -115,8 +115,8 @@ namespace DraroNixSandbox
                 if (!m_bScenePaused)
                 {
                     
-                    KeyboardState kyboardstateCurUpdate = Keyboard.GetState();
-                    if (kyboardstateCurUpdate.IsKeyDown(Keys.Space))
+                    KeyboardState keyboardstateCurUpdate = Keyboard.GetState();
+                    if (keyboardstateCurUpdate.IsKeyDown(Keys.Space))
                     {
                             for (int iLoop = 0; iLoop < 2; iLoop++)
                             {
@@ -152,9 +152,9 @@ namespace DraroNixSandbox
             }
 
             {
-                GamePadState stateGamepadLeft2 = GamePad.GetState(PlayerIndex.One);
+                GamePadState gamepadstateThumbsticks = GamePad.GetState(PlayerIndex.One);
                 {
-                    GamePadThumbSticks axisGameThumbsticks = stateGamepadLeft2.ThumbSticks;
+                    GamePadThumbSticks axisGameThumbsticks = gamepadstateThumbsticks.ThumbSticks;
 
                     float fAdjust = axisGameThumbsticks.Left.X;
                     m_gameobjHelicopter.AdjustXVelocity(fAdjust, false);

@@ -171,8 +171,8 @@ namespace DraroNixSandbox
             ES7_TutorialWnd tutorialWnd = new ES7_TutorialWnd(this);
             LWUIManager.AddWindow(tutorialWnd, false);
 
-            ES7_OptionsWnd tempWnd4 = new ES7_OptionsWnd(this);
-            LWUIManager.AddWindow(tempWnd4, false);
+            ES7_OptionsWnd optionsWnd = new ES7_OptionsWnd(this);
+            LWUIManager.AddWindow(optionsWnd, false);
 
             ES7_PostGameStatsWnd tempWnd_Stats = new ES7_PostGameStatsWnd(this);
             LWUIManager.AddWindow(tempWnd_Stats, false);

@@ -182,23 +182,23 @@ namespace DraroNixSandbox
             // Create character
             if (LWInputHandler.WasButtonPressed(PlayerIndex.One, Buttons.LeftStick))
             {
-                LWObjectTemplate templateSleeveNoodle = LWObjectTemplateLibrary.FindTemplate("CGITB_ChristianGnomeHero");
-                LWGameObject gameobjSleeveNoodle = new LWGameObject(this, "Man", templateSleeveNoodle);
+                LWObjectTemplate templateHero = LWObjectTemplateLibrary.FindTemplate("CGITB_ChristianGnomeHero");
+                LWGameObject gameobjHero = new LWGameObject(this, "Man", templateHero);
 
-                if (gameobjSleeveNoodle != null)
+                if (gameobjHero != null)
                 {
-                    AddObjectToGroup(gameobjSleeveNoodle, "Players");
+                    AddObjectToGroup(gameobjHero, "Players");
 
-                    gameobjSleeveNoodle.SetPosition(m_gameobjEditorNub.GetXPos(), m_gameobjEditorNub.GetYPos());
-                    gameobjSleeveNoodle.SetControllingPlayerData(0);
-                    gameobjSleeveNoodle.SetTintColor(Color.HotPink);
-                    gameobjSleeveNoodle.SetDestructionBounds(-500, -500, 20000, 5000);
-                    gameobjSleeveNoodle.SetTilemapParent(m_mapTilemaps[LWDefs.TILEMAP_LAYER_MAIN]);
-                    gameobjSleeveNoodle.SetHitCheckTilemapParent(true);
+                    gameobjHero.SetPosition(m_gameobjEditorNub.GetXPos(), m_gameobjEditorNub.GetYPos());
+                    gameobjHero.SetControllingPlayerData(0);
+                    gameobjHero.SetTintColor(Color.HotPink);
+                    gameobjHero.SetDestructionBounds(-500, -500, 20000, 5000);
+                    gameobjHero.SetTilemapParent(m_mapTilemaps[LWDefs.TILEMAP_LAYER_MAIN]);
+                    gameobjHero.SetHitCheckTilemapParent(true);
 
-                    gameobjSleeveNoodle.LoadContent(contentIn);
+                    gameobjHero.LoadContent(contentIn);
 
-                    m_cam2dMain.SetTargetGameObj(gameobjSleeveNoodle);
+                    m_cam2dMain.SetTargetGameObj(gameobjHero);
                 }
             }
 
