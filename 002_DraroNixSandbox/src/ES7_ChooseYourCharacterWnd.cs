@@ -156,29 +156,25 @@ namespace DraroNixSandbox
                 LWInputHandler.WasButtonPressed(PlayerIndex.One, Buttons.Start)) &&
                 LWGameplaySession.IsInputTypeOpen(LWDefs.INPUT_TYPE.CONTROLLER_1))
             {
-                LWPlayer p = LWGameplaySession.GetPlayer(0);
-                p.InputType = LWDefs.INPUT_TYPE.CONTROLLER_1;
+                LWGameplaySession.GetPlayer(0).InputType = LWDefs.INPUT_TYPE.CONTROLLER_1;
             }
             else if ((LWInputHandler.WasButtonPressed(PlayerIndex.Two, Buttons.A) ||
                 LWInputHandler.WasButtonPressed(PlayerIndex.Two, Buttons.Start)) &&
                 LWGameplaySession.IsInputTypeOpen(LWDefs.INPUT_TYPE.CONTROLLER_2))
             {
-                LWPlayer p = LWGameplaySession.GetPlayer(1);
-                p.InputType = LWDefs.INPUT_TYPE.CONTROLLER_2;
+                LWGameplaySession.GetPlayer(1).InputType = LWDefs.INPUT_TYPE.CONTROLLER_2;
             }
             else if ((LWInputHandler.WasButtonPressed(PlayerIndex.Three, Buttons.A) ||
                 LWInputHandler.WasButtonPressed(PlayerIndex.Three, Buttons.Start)) &&
                 LWGameplaySession.IsInputTypeOpen(LWDefs.INPUT_TYPE.CONTROLLER_3))
             {
-                LWPlayer p = LWGameplaySession.GetPlayer(2);
-                p.InputType = LWDefs.INPUT_TYPE.CONTROLLER_3;
+                LWGameplaySession.GetPlayer(2).InputType = LWDefs.INPUT_TYPE.CONTROLLER_3;
             }
             else if ((LWInputHandler.WasButtonPressed(PlayerIndex.Four, Buttons.A) ||
                 LWInputHandler.WasButtonPressed(PlayerIndex.Four, Buttons.Start)) &&
                 LWGameplaySession.IsInputTypeOpen(LWDefs.INPUT_TYPE.CONTROLLER_4))
             {
-                LWPlayer p = LWGameplaySession.GetPlayer(3);
-                p.InputType = LWDefs.INPUT_TYPE.CONTROLLER_4;
+                LWGameplaySession.GetPlayer(3).InputType = LWDefs.INPUT_TYPE.CONTROLLER_4;
             }
 
             if (LWGameplaySession.AreAllPlayersReadyToPlay())

@@ -168,8 +168,7 @@ namespace DraroNixSandbox
                     }
                     else
                     {
-                        EI2_MainGame EI2 = (EI2_MainGame)LWUIManager.MainGameScene;
-                        EI2.ResetES7GameData();
+                        ((EI2_MainGame)LWUIManager.MainGameScene).ResetES7GameData();
                     }
                     return;
                 }

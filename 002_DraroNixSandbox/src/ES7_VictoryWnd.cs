@@ -48,8 +48,7 @@ namespace DraroNixSandbox
 
             if (bConfirmed)
             {
-                EI2_MainGame EI2 = (EI2_MainGame)LWUIManager.MainGameScene;
-                EI2.ResetES7GameData();
+                ((EI2_MainGame)LWUIManager.MainGameScene).ResetES7GameData();
             }
         }
     }
