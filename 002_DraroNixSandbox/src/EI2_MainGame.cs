@@ -346,7 +346,7 @@ namespace DraroNixSandbox
             if (LWInputHandler.WasKeyPressed(Keys.V, true, true, false))
             {
                 // debug: give lots of gifts and some gold
-                LWGameplaySession.GetPlayer(0).AddToInventory("Gift", 9.999999e+06f);
+                LWGameplaySession.GetPlayer(0).AddToInventory("Gift", 9999999f);
                 LWGameplaySession.GlobalDataPool.AddIntData("Gold", 50);
             }
 
@@ -824,7 +824,7 @@ namespace DraroNixSandbox
 
         public void HandleControllerInput(PlayerIndex playerIndexIn, LWBasicObject objectIn, GameTime gameTimeIn)
         {
-            if ((int)playerIndexIn > 3)
+            if (playerIndexIn > PlayerIndex.Four)
             {
                 return;
             }

@@ -143,22 +143,22 @@ namespace DraroNixSandbox
                             // send it in hero direction.
                             bulletLocal.SetXVelocity(0);
                             bulletLocal.SetYVelocity(0);
-                            if (m_gameobjHelicopter.Direction == 3) // right
+                            if (m_gameobjHelicopter.Direction == (int)LWDefs.DIRECTIONS.EAST) // right
                             {
                                 bulletLocal.SetXVelocity(10);
                                 bulletLocal.AdjustXPos(20);
                             }
-                            else if (m_gameobjHelicopter.Direction == 7) // left
+                            else if (m_gameobjHelicopter.Direction == (int)LWDefs.DIRECTIONS.WEST) // left
                             {
                                 bulletLocal.SetXVelocity(-10);
                                 bulletLocal.AdjustXPos(-20);
                             }
-                            else if (m_gameobjHelicopter.Direction == 5) // down
+                            else if (m_gameobjHelicopter.Direction == (int)LWDefs.DIRECTIONS.SOUTH) // down
                             {
                                 bulletLocal.SetYVelocity(10);
                                 bulletLocal.AdjustYPos(30);
                             }
-                            else if (m_gameobjHelicopter.Direction == 1) // up
+                            else if (m_gameobjHelicopter.Direction == (int)LWDefs.DIRECTIONS.NORTH) // up
                             {
                                 bulletLocal.SetYVelocity(-10);
                                 bulletLocal.AdjustYPos(-50);
