@@ -65,7 +65,7 @@ namespace DraroNix
          {
             string strReadLine = streamReaderIn.ReadLine();
 
-            if (strReadLine != "")
+            if (strReadLine != null && strReadLine != "")
             {
                string[] strSplitUp = strReadLine.Split('|');
                if (strSplitUp[0] == "[AIRULESET]")

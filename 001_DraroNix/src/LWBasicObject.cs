@@ -429,7 +429,7 @@ namespace DraroNix {
         }
         public virtual void ApplyObjectRuleToChildObjects(String strRuleTypeIn, LWBasicObject object2In) {
             for (int i = 0; i < m_aChildObjects.Count(); i++) {
-                m_aChildObjects[i].ApplyObjectRule(LWDefs.OBJRULE_ON_HIT_PLAYER, object2In);
+                m_aChildObjects[i].ApplyObjectRule(strRuleTypeIn, object2In);
             }
         }
         
@@ -1225,8 +1225,9 @@ namespace DraroNix {
             m_tex2dSpriteTexture = inContentManager.Load<Texture2D>(inAssetName);
         }
         public void LoadContentFromFile(ContentManager inContentManager, String inAssetName, GraphicsDevice graphicsIn) {
-            System.IO.Stream fileStream = TitleContainer.OpenStream(inAssetName);
-            m_tex2dSpriteTexture = Texture2D.FromStream(graphicsIn, fileStream);
+            using (System.IO.Stream fileStream = TitleContainer.OpenStream(inAssetName)) {
+                m_tex2dSpriteTexture = Texture2D.FromStream(graphicsIn, fileStream);
+            }
         }
         public virtual void LoadContent(ContentManager inContentManager) {
             if(m_spriteManager != null) {

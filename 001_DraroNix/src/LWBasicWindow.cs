@@ -186,7 +186,7 @@ namespace DraroNix
             {
                 // read from file and skip if we find a blank line
                 strLineIn = streamReaderIn.ReadLine();
-                if (strLineIn != "")
+                if (strLineIn != null && strLineIn != "")
                 {
                     strLineSplit = strLineIn.Split(' ');
 

@@ -831,13 +831,11 @@ namespace DraroNix
                 m_mapGameObjGroups[strGroupIn] = newGroup;
                 foundGroup = newGroup;
             }
-            else
+
+            if (strGroupIn == "Particles")
             {
-                if (strGroupIn == "Particles")
-                {
-                    GetTilemap_FG().AddParticle(objectIn);
-                    return;
-                }
+                GetTilemap_FG().AddParticle(objectIn);
+                return;
             }
             
             foundGroup.AddObject(objectIn);
@@ -1121,7 +1119,7 @@ namespace DraroNix
             {
                 string strLine = streamReaderIn.ReadLine();
 
-                if (strLine != "")
+                if (strLine != null && strLine != "")
                 {
                     string[] strLineTOKENS = strLine.Split('|');
 

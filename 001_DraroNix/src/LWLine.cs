@@ -127,8 +127,8 @@ namespace DraroNix
 
 
             // Calculate the intersection using the calculated distances
-            v2IntersectionPtOut.X = m_v2PointA.X + (int)( 0.5f + ( f3 * ( m_v2PointB.X - m_v2PointA.X ) ) );
-            v2IntersectionPtOut.Y = m_v2PointA.Y + (int)( 0.5f + ( f3 * ( m_v2PointB.Y - m_v2PointA.Y ) ) );
+            v2IntersectionPtOut.X = m_v2PointA.X + (int)Math.Floor( 0.5f + ( f3 * ( m_v2PointB.X - m_v2PointA.X ) ) );
+            v2IntersectionPtOut.Y = m_v2PointA.Y + (int)Math.Floor( 0.5f + ( f3 * ( m_v2PointB.Y - m_v2PointA.Y ) ) );
 
             return true;
         }   // end IntersectsLine()

@@ -140,7 +140,7 @@ namespace DraroNix
         public LWBasicObject FindClosestObject(float fXIn, float fYIn, LWDataPool ruleDataIn)
         {
             LWBasicObject objClosestHit = null;
-            int intClosestDist = LWDefs.INVALID_DATA;
+            float fClosestDist = LWDefs.INVALID_DATA;
 
             bool bTargetMustBeStopped = ruleDataIn.DoesDataExist("[TargetMustBeStopped]");
 
@@ -170,9 +170,9 @@ namespace DraroNix
                         // have been used already to move the line of fire. I ASSUME bottom,center tile point usage.
                         float fDist = keyValue.Value.CalcDistanceTo(fXIn, fYIn); 
 
-                        if (fDist < intClosestDist || intClosestDist == LWDefs.INVALID_DATA)
+                        if (fDist < fClosestDist || fClosestDist == LWDefs.INVALID_DATA)
                         {
-                            intClosestDist = (int)fDist;
+                            fClosestDist = fDist;
                             objClosestHit = keyValue.Value;
                         }
                     }

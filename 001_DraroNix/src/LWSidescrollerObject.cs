@@ -493,7 +493,7 @@ namespace DraroNix
                 m_spriteManager.Update(GameTimeIn);
 
                 LWSpawnDef spawnDefTest = m_spriteManager.GetAnimationParticlesSpawnDef();
-                if (spawnDefTest != null)
+                if (spawnDefTest != null && m_tilemapParent != null)
                 {
                     if (spawnDefTest.CalcShouldSpawn())
                     {

@@ -150,7 +150,7 @@ namespace DraroNix
                 inst = aInstances[i];
                 if( inst.State == SoundState.Stopped )
                 {
-                    inst.Volume = 0.1f;
+                    inst.Volume = 0.2f;
                     inst.Play();
                     return;
                 }

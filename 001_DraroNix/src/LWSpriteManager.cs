@@ -98,7 +98,7 @@ namespace DraroNix
             int intMSSinceLastUpdate = 4; // Initialize to a "reasonable" amount
             if (GameTimeIn != null)
             {
-                intMSSinceLastUpdate = GameTimeIn.ElapsedGameTime.Milliseconds;
+                intMSSinceLastUpdate = (int)GameTimeIn.ElapsedGameTime.TotalMilliseconds;
             }
             m_intCurFrameElapsedMS += intMSSinceLastUpdate;
             if (m_intAnimationFrameTotal > 1 && m_intCurFrameElapsedMS > m_intCurFramerate)

@@ -586,10 +586,14 @@ namespace DraroNix
             if ( m_aintTilemapZoneMap[intTileX, intTileY] == intID )
             {
                 m_aintTilemapZoneMap[intTileX, intTileY] = LWDefs.INVALID_DATA;
+                if ( GetTilemapZoneFromMasterList( intID ) != null )
+                {
+                    GetTilemapZoneFromMasterList( intID ).m_av2Tiles.Remove( new Vector2( intTileX, intTileY ) );
+                }
                 return;
             }
 
-            m_aintTilemapZoneMap[intTileX, intTileY] = intID;
+            SetTilemapZoneIDAtTile( intID, intTileX, intTileY );
         }
 
         public void SetTilemapZoneIDAtPosition( int intID, float fXIn, float fYIn )

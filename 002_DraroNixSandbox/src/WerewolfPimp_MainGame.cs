@@ -203,7 +203,7 @@ namespace DraroNixSandbox
             }
 
             // Game loop
-            m_intPrevMilliseconds += gameTimeIn.ElapsedGameTime.Milliseconds;
+            m_intPrevMilliseconds += (int)gameTimeIn.ElapsedGameTime.TotalMilliseconds;
 
             if (m_intPrevMilliseconds > 10)
             {

@@ -104,35 +104,35 @@ namespace DraroNix.AI
                             m_positionTarget.ClearXGoal();
                         }
                     }
+                }
+            }
 
-                    // update X velocity based on target, if there is one
-                    if (m_positionTarget.HasXGoal)
+            // update X velocity based on target, if there is one
+            if (m_positionTarget.HasXGoal)
+            {
+                // can't move left or right while falling
+                if (m_parentObject.GetCurrentAnimation() != "Falling")
+                {
+                    float fCurX = m_parentObject.GetXPos();
+                    float fXDiff = m_positionTarget.X - (fCurX + m_parentObject.GetXVelocity());
+                    if (fXDiff > -1.0f && fXDiff < 1.0f)
                     {
-                        // can't move left or right while falling
-                        if (m_parentObject.GetCurrentAnimation() != "Falling")
+                        // reached target, clear goal, adjust velocity
+                        m_parentObject.SetCurrentAnimation("Idle");
+                        m_parentObject.SetXVelocity(0.0f);
+                        m_positionTarget.ClearXGoal();
+                        if (m_positionTarget.DestroyWhenTargetReached == true)
                         {
-                            float fCurX = m_parentObject.GetXPos();
-                            float fXDiff = m_positionTarget.X - (fCurX + m_parentObject.GetXVelocity());
-                            if (fXDiff > -1.0f && fXDiff < 1.0f)
-                            {
-                                // reached target, clear goal, adjust velocity
-                                m_parentObject.SetCurrentAnimation("Idle");
-                                m_parentObject.SetXVelocity(0.0f);
-                                m_positionTarget.ClearXGoal();
-                                if (m_positionTarget.DestroyWhenTargetReached == true)
-                                {
-                                    m_parentObject.SetIsDestroyed();
-                                }
-                            }
-                            else if (m_positionTarget.X > fCurX)
-                            {
-                                m_parentObject.AdjustXVelocity(0.5f, false);
-                            }
-                            else if (m_positionTarget.X < fCurX)
-                            {
-                                m_parentObject.AdjustXVelocity(-0.5f, false);
-                            }
+                            m_parentObject.SetIsDestroyed();
                         }
+                    }
+                    else if (m_positionTarget.X > fCurX)
+                    {
+                        m_parentObject.AdjustXVelocity(0.5f, false);
+                    }
+                    else if (m_positionTarget.X < fCurX)
+                    {
+                        m_parentObject.AdjustXVelocity(-0.5f, false);
                     }
                 }
             }
