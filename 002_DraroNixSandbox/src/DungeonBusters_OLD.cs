@@ -296,7 +296,7 @@ namespace DraroNixSandbox
                             { gameobjParticle.SetCurrentAnimation("Particle4"); }
 
                             gameobjParticle.SetPosition(gameobjHitBrick.GetPostion().X, gameobjHitBrick.GetPostion().Y);
-                            gameobjParticle.SetYAcceleration(m_Random.Next(1, 2) * 0.1f);
+                            gameobjParticle.SetYAcceleration(m_Random.Next(1, 3) * 0.1f);
                             gameobjParticle.SetYVelocity(-1 * m_Random.Next(1, 5));
                             gameobjParticle.SetXVelocity((i - 2));
                             gameobjParticle.SetBoundingBoxUsingOffsets(0, 0, 0, 0);
@@ -350,7 +350,7 @@ namespace DraroNixSandbox
                     int intNewHP = gameobjHitBrick.AdjustCurHP(-1, 0, 0);
                     if (intNewHP == 0)
                     {
-                        gameobjHitBrick.SetYAcceleration(m_Random.Next(1, 2) * 0.2f);
+                        gameobjHitBrick.SetYAcceleration(m_Random.Next(1, 3) * 0.2f);
                         gameobjHitBrick.SetYVelocity(-2);
                         gameobjHitBrick.SetBoundingBox(0, 0, 0, 0);
                         gameobjHitBrick.SetIsDestroyed();
@@ -368,7 +368,7 @@ namespace DraroNixSandbox
                                     gameobjLoot.LoadContent(Content, m_CoinSpritePack.GetSpriteSheetFilename());
 
                                     gameobjLoot.SetPosition(gameobjHitBrick.GetPostion().X, gameobjHitBrick.GetPostion().Y);
-                                    gameobjLoot.SetYAcceleration(m_Random.Next(1, 2) * 0.1f);
+                                    gameobjLoot.SetYAcceleration(m_Random.Next(1, 3) * 0.1f);
                                     gameobjLoot.SetYVelocity(-1 * m_Random.Next(1, 5));
                                     gameobjLoot.SetXVelocity((i - 5));
                                     gameobjLoot.SetBoundingBoxUsingOffsets(0, 0, 0, 0);
@@ -396,7 +396,7 @@ namespace DraroNixSandbox
                             gameobjParticle.LoadContent(Content, m_CoinSpritePack.GetSpriteSheetFilename());
 
                             gameobjParticle.SetPosition(gameObjCoin.GetPostion().X, gameObjCoin.GetPostion().Y);
-                            gameobjParticle.SetYAcceleration(m_Random.Next(1, 2) * 0.1f);
+                            gameobjParticle.SetYAcceleration(m_Random.Next(1, 3) * 0.1f);
                             gameobjParticle.SetYVelocity(-1 * m_Random.Next(1, 5));
                             gameobjParticle.SetXVelocity((i - 2));
                             gameobjParticle.SetBoundingBoxUsingOffsets(0, 0, 0, 0);

@@ -458,6 +458,7 @@ namespace DraroNixSandbox
 			
 			UpdateGoldText();
 			UpdateCrateIconsForPurchased();
+			UpdateCursor();
 			
 			return(true);
 		}

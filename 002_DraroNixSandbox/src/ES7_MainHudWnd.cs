@@ -290,7 +290,7 @@ namespace DraroNixSandbox
                     else if (m_intTimeInSeconds == 1)
                     {
                         LWUIObject uiobjCountdown;
-                        uiobjCountdown = NewUIObject("4", 600, 300, "ES7_UI_TIMEUP_COUNTDOWN_1_TEXT");
+                        uiobjCountdown = NewUIObject("1", 600, 300, "ES7_UI_TIMEUP_COUNTDOWN_1_TEXT");
                         uiobjCountdown.SetDestructionTimer(100);
                         uiobjCountdown.SetYVelocity(-3.0f);
                         uiobjCountdown.SetYAcceleration(0.1f);

@@ -209,7 +209,7 @@ namespace DraroNixSandbox
             LWGameplaySession.GetPlayer(0).IsReadyToPlay = false;
             LWGameplaySession.GetPlayer(1).IsReadyToPlay = false;
             LWGameplaySession.GetPlayer(2).IsReadyToPlay = false;
-            LWGameplaySession.GetPlayer(2).IsReadyToPlay = false;
+            LWGameplaySession.GetPlayer(3).IsReadyToPlay = false;
         }
         //----------------------------------------------------------------------
         private void SetCursorSelection(LWUIObject uiobjIn)

@@ -121,6 +121,8 @@ namespace DraroNixSandbox
         {
             base.HandleInput(gameTimeIn);
 
+            if (m_intInputCountdown > 0) { return; }
+
             if (LWInputHandler.WasKeyPressed(Keys.Enter)
                 || LWInputHandler.WasKeyPressed(Keys.Space)
                 || LWInputHandler.WasButtonPressed((PlayerIndex)LWGameplaySession.LeadPlayerIndex, Buttons.B))

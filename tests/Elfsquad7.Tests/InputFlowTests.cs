@@ -365,7 +365,7 @@ namespace Elfsquad7.Tests
         }
 
         // Time up: the post-game stats come up once (their input countdown runs down instead of restarting every frame)
-        // and offer a retry, which reloads the level with one continue less
+        // and, once it has run out, take the retry, which reloads the level with one continue less
         [Fact]
         public void TimeUpShowsThePostGameStatsOnceAndRetryReloadsTheLevel()
         {
@@ -379,6 +379,7 @@ namespace Elfsquad7.Tests
             Assert.Equal(intCountdown - 20, countdown());
             Assert.Equal("Retry (2)", m_game.Get(() => LWUIManager.FindUIObjectInScreen("PostGameStatsWnd", "BBtn").Text));
 
+            m_game.Frames(countdown());
             m_game.PressKey(Keys.Enter);
             AssertWindow("MainHUD");
             Assert.Equal(LWDefs.GAMEPLAY_STATUS.IN_PROGRESS, m_game.Get(() => LWUIManager.MainGameScene.GameplayStatus));
@@ -457,6 +458,7 @@ namespace Elfsquad7.Tests
             });
             Assert.Equal("ES7_Level1_5", m_game.Get(() => LWUIManager.MainGameScene.NextLevel));
             Assert.True(m_game.WaitUntil(() => LWUIManager.GetActiveWindowName() == "PostGameStatsWnd", 700));
+            Assert.True(m_game.WaitUntil(() => (int)Field(LWUIManager.FindWindowByName("PostGameStatsWnd"), "m_intInputCountdown") == 0, 500));
             m_game.PressKey(Keys.Enter);
             AssertWindow("TrialWnd");
             Assert.Equal("ES7_Level1_4", m_game.Get(() => LWUIManager.MainGameScene.SceneName));
